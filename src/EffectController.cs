@@ -18,7 +18,7 @@ internal class EffectController
             });
     }
     
-    public static void TweenComponentShow(GObject component, bool isLeft, bool isShow, System.Action onComplete = null)
+    public static void TweenComponentShow(GObject component, bool isLeft = true, bool isShow = false, System.Action onComplete = null)
     {
         // Showing an already visible component does nothing, so it never jumps back off screen.
         if (component.visible && isShow) return;

@@ -8,6 +8,12 @@ using UnityEngine;
 /// </summary>
 public class PrizeAlert : BaseAnimationWindow
 {
+    public static class PrizeType
+    {
+        public const int GOLD = 0;
+        public const int DIAMOND = 1;
+    }
+
     private int _type;
     private double _prize;
     private Controller _controller;

@@ -53,7 +53,7 @@ public class RandCourseManager
             }
         }
         // Chapters that are already destroyed spawn no random events.
-        if (Player.GetInstance().getChapterDestroyStatus((long)Player.GetInstance().getCurSectionId()))
+        if (Player.GetInstance().getChapterDestroyStatus(Player.GetInstance().getCurSectionId()))
         {
             return;
         }

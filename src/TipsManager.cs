@@ -5,6 +5,7 @@ using FairyGUI.Utils;
 using NotificationCenter;
 using Scripts.Utils;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// A badge registration: the attentions that trigger a re-check, the validator that decides

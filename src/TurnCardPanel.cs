@@ -6,6 +6,7 @@ using System;
 using Scripts.Utils;
 using System.Collections.Generic;
 using NotificationCenter;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Ad-gated minigame: three cards are shown face up, flipped down and shuffled, then the player

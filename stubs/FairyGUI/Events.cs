@@ -1,0 +1,57 @@
+// Stand-in for FairyGUI's EventDispatcher, EventListener and EventContext: plain listener lists.
+using System;
+using System.Collections.Generic;
+
+namespace FairyGUI
+{
+    public delegate void EventCallback0();
+    public delegate void EventCallback1(EventContext context);
+
+    public class EventDispatcher
+    {
+    }
+
+    public class EventContext
+    {
+        // The object owning the listener that runs; initiator is the object the event started on.
+        public EventDispatcher sender { get; internal set; }
+        public object initiator { get; internal set; }
+        public string type { get; internal set; }
+    }
+
+    public class EventListener
+    {
+        private readonly EventDispatcher _owner;
+        private readonly string _type;
+        private readonly List<Delegate> _callbacks = new List<Delegate>();
+
+        internal EventListener(EventDispatcher owner, string type)
+        {
+            _owner = owner;
+            _type = type;
+        }
+
+        public void Add(EventCallback0 callback) { _callbacks.Remove(callback); _callbacks.Add(callback); }
+        public void Add(EventCallback1 callback) { _callbacks.Remove(callback); _callbacks.Add(callback); }
+        public void Remove(EventCallback0 callback) { _callbacks.Remove(callback); }
+        public void Remove(EventCallback1 callback) { _callbacks.Remove(callback); }
+        public void Clear() { _callbacks.Clear(); }
+        public bool isEmpty { get { return _callbacks.Count == 0; } }
+
+        // Calls the listeners present when the call starts; one removed meanwhile is skipped.
+        internal void Call(object initiator)
+        {
+            if (_callbacks.Count == 0) return;
+            var context = new EventContext { sender = _owner, initiator = initiator, type = _type };
+            foreach (var callback in _callbacks.ToArray())
+            {
+                if (!_callbacks.Contains(callback)) continue;
+                StageRuntime.Guard(() =>
+                {
+                    if (callback is EventCallback1 c1) c1(context);
+                    else ((EventCallback0)callback)();
+                });
+            }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+// Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour (coroutines, Invoke) and the Inspector attributes.
+using System;
+using System.Collections;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject go;
+
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        public override string name { get { return go?.name; } set { go.name = value; } }
+        public string tag { get { return go.tag; } set { go.tag = value; } }
+        public bool CompareTag(string t) => go.CompareTag(t);
+
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public Component GetComponent(string type) => go.GetComponent(type);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+
+        // Engine components: read from the plain prefab form, copied by Instantiate, told when their object turns on/off.
+        internal virtual void ReadPlain(JObject j) { }
+        internal virtual Component CloneFor(GameObject g)
+        {
+            var c = (Component)MemberwiseClone();
+            c.go = null;
+            c.destroyed = false;
+            return c;
+        }
+        internal virtual void OnActivated() { }
+        internal virtual void OnDeactivated() { }
+    }
+
+    public class Behaviour : Component
+    {
+        bool _enabled = true;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                if (this is MonoBehaviour mb && mb.awoken && go != null && go.activeInHierarchy)
+                    EngineLoop.Send(mb, value ? "OnEnable" : "OnDisable");
+            }
+        }
+
+        public bool isActiveAndEnabled => _enabled && Alive(this) && go.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, started;
+
+        public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
+        public void StopAllCoroutines() { foreach (var c in EngineLoop.coroutines) if (c.owner == this) c.done = true; }
+        public void Invoke(string methodName, float time) => EngineLoop.invokes.Add(new EngineLoop.Invocation { target = this, method = methodName, due = Time.time + time });
+        public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.target == (object)this);
+        public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public sealed class Coroutine
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator routine;
+        internal float waitUntil;
+        internal int lastFrame;
+        internal bool done;
+    }
+
+    public sealed class WaitForSeconds
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    // No AttributeUsage: the game puts it on a method too.
+    public sealed class HideInInspector : System.Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : System.Attribute { }
+}

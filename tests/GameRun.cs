@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Starts the game as the host does, with fresh static state and its own PlayerPrefs file, and
+/// drives frames with a fixed step.
+/// </summary>
+public static class GameRun
+{
+    public const float Step = 1f / 40;
+
+    public static void Fresh(bool keepSave = false)
+    {
+        if (!keepSave || EngineLoop.PlayerPrefsPath == null || !EngineLoop.PlayerPrefsPath.Contains("game-tests"))
+        {
+            EngineLoop.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
+        }
+        EngineLoop.Reset();
+        foreach (Type type in typeof(Player).Assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition) continue;
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, null);
+            }
+            type.TypeInitializer?.Invoke(null, null);
+        }
+    }
+
+    public static void Frames(float seconds)
+    {
+        for (float t = 0; t < seconds; t += Step) EngineLoop.Step(Step);
+    }
+
+    /// <summary>
+    /// The loading screen, then MainScene, as `dotnet run --project host` starts them.
+    /// </summary>
+    public static void Start(bool keepSave = false)
+    {
+        Fresh(keepSave);
+        Host.Scenes.BuildLoading();
+        Frames(3);
+    }
+}
