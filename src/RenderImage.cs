@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Shows a 3D model in a UI holder: the model sits under a root object that the holder wraps,
-/// placed over the background image.
+/// placed over the background image. The root stands far from the level, so the model touches
+/// nothing there.
 /// </summary>
 public class RenderImage
 {
@@ -15,6 +16,7 @@ public class RenderImage
     {
         _holder = holder;
         _root = new GameObject("RenderImage");
+        _root.transform.position = new Vector3(0, -1000, 0);
         _wrapper = new GoWrapper(_root);
         _holder.SetNativeObject(_wrapper);
     }

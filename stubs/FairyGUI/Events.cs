@@ -16,33 +16,28 @@ namespace FairyGUI
         // The object owning the listener that runs; initiator is the object the event started on.
         public EventDispatcher sender { get; internal set; }
         public object initiator { get; internal set; }
-        public string type { get; internal set; }
     }
 
     public class EventListener
     {
         private readonly EventDispatcher _owner;
-        private readonly string _type;
         private readonly List<Delegate> _callbacks = new List<Delegate>();
 
-        internal EventListener(EventDispatcher owner, string type)
+        internal EventListener(EventDispatcher owner)
         {
             _owner = owner;
-            _type = type;
         }
 
         public void Add(EventCallback0 callback) { _callbacks.Remove(callback); _callbacks.Add(callback); }
         public void Add(EventCallback1 callback) { _callbacks.Remove(callback); _callbacks.Add(callback); }
         public void Remove(EventCallback0 callback) { _callbacks.Remove(callback); }
         public void Remove(EventCallback1 callback) { _callbacks.Remove(callback); }
-        public void Clear() { _callbacks.Clear(); }
-        public bool isEmpty { get { return _callbacks.Count == 0; } }
 
         // Calls the listeners present when the call starts; one removed meanwhile is skipped.
         internal void Call(object initiator)
         {
             if (_callbacks.Count == 0) return;
-            var context = new EventContext { sender = _owner, initiator = initiator, type = _type };
+            var context = new EventContext { sender = _owner, initiator = initiator };
             foreach (var callback in _callbacks.ToArray())
             {
                 if (!_callbacks.Contains(callback)) continue;

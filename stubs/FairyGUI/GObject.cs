@@ -27,7 +27,6 @@ namespace FairyGUI
             set { grayed = !value; touchable = value; }
         }
         public bool isDisposed { get; private set; }
-        public object data { get; set; }
         public GGroup group { get; set; }
         public virtual string icon { get; set; }
         public virtual string text { get; set; }
@@ -61,10 +60,10 @@ namespace FairyGUI
         public float rotation { get; set; }
         public float alpha { get; set; } = 1;
 
-        public EventListener onClick { get { return _onClick ?? (_onClick = new EventListener(this, "onClick")); } }
-        public EventListener onAddedToStage { get { return _onAddedToStage ?? (_onAddedToStage = new EventListener(this, "onAddedToStage")); } }
-        public EventListener onRemovedFromStage { get { return _onRemovedFromStage ?? (_onRemovedFromStage = new EventListener(this, "onRemovedFromStage")); } }
-        public EventListener onSizeChanged { get { return _onSizeChanged ?? (_onSizeChanged = new EventListener(this, "onSizeChanged")); } }
+        public EventListener onClick { get { return _onClick ?? (_onClick = new EventListener(this)); } }
+        public EventListener onAddedToStage { get { return _onAddedToStage ?? (_onAddedToStage = new EventListener(this)); } }
+        public EventListener onRemovedFromStage { get { return _onRemovedFromStage ?? (_onRemovedFromStage = new EventListener(this)); } }
+        public EventListener onSizeChanged { get { return _onSizeChanged ?? (_onSizeChanged = new EventListener(this)); } }
 
         internal void CallClick(object initiator) { _onClick?.Call(initiator); }
         internal void CallStage(bool added)
@@ -114,16 +113,19 @@ namespace FairyGUI
         // Relations only matter when GRoot is resized, which this stand-in never does.
         public void AddRelation(GObject target, RelationType relationType) { }
 
+        // Global means screen pixels: GRoot space times GRoot's content scale.
         public Vector2 LocalToGlobal(Vector2 pt)
         {
             for (GObject o = this; o != null; o = o.parent) pt = new Vector2(pt.x + o.x, pt.y + o.y);
-            return pt;
+            float f = GRoot.inst.contentScaleFactor;
+            return new Vector2(pt.x * f, pt.y * f);
         }
 
         public Vector2 GlobalToLocal(Vector2 pt)
         {
             Vector2 origin = LocalToGlobal(new Vector2(0, 0));
-            return new Vector2(pt.x - origin.x, pt.y - origin.y);
+            float f = GRoot.inst.contentScaleFactor;
+            return new Vector2((pt.x - origin.x) / f, (pt.y - origin.y) / f);
         }
 
         public Rect TransformRect(Rect rect, GObject targetSpace)

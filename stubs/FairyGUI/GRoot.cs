@@ -20,7 +20,9 @@ namespace FairyGUI
 
         internal static void Reset() { _inst = null; }
 
-        // The stand-in keeps its logical 720x1280 size whatever the design size.
+        // Screen pixels per GRoot unit; GRoot keeps its logical 720x1280 size whatever the design size.
+        public float contentScaleFactor { get { return Screen.width > 0 ? Screen.width / width : 1; } }
+
         public void SetContentScaleFactor(int designResolutionX, int designResolutionY, UIContentScaler.ScreenMatchMode screenMatchMode) { }
 
         public void ShowWindow(Window win) { AddChild(win); }

@@ -118,7 +118,7 @@ namespace FairyGUI
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogError(e.ToString());
+                UnityEngine.Debug.LogException(e);
             }
         }
 

@@ -92,8 +92,6 @@ namespace FairyGUI
             _textField = textField;
         }
 
-        public int printedLength { get { return _printed; } }
-
         public bool Start()
         {
             _printed = 0;

@@ -56,7 +56,6 @@ namespace FairyGUI
         public object target { get; private set; }
         public object userData { get; private set; }
         public TweenValue value { get; } = new TweenValue();
-        public float duration { get { return _duration; } }
 
         internal GTweener(Vector2 start, Vector2 end, float duration)
         {

@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI's GButton, GTextField, GLoader, GProgressBar, GImage, GGraph and GGroup.
+// Stand-in for FairyGUI's GButton, GTextField, GLoader, GProgressBar, GImage, GGraph, GGroup, TextFormat, ColorFilter and GoWrapper.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -124,7 +124,7 @@ namespace FairyGUI
         public void AdjustBrightness(float value) { brightness += value; }
     }
 
-    // Stand-in for FairyGUI's GoWrapper: holds a scene object shown inside a GGraph.
+    // Holds a scene object shown inside a GGraph.
     public class GoWrapper
     {
         internal GGraph holder;
