@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
@@ -18,16 +20,23 @@ public static class GameRun
             EngineLoop.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
         }
         EngineLoop.Reset();
-        foreach (Type type in typeof(Player).Assembly.GetTypes())
+        if (statics == null)
         {
-            if (type.IsGenericTypeDefinition) continue;
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            statics = new Dictionary<FieldInfo, object>();
+            foreach (Type type in typeof(Player).Assembly.GetTypes())
             {
-                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, null);
+                if (type.IsGenericTypeDefinition) continue;
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly) statics[field] = field.GetValue(null);
+                }
             }
-            type.TypeInitializer?.Invoke(null, null);
         }
+        foreach (var pair in statics) pair.Key.SetValue(null, pair.Value);
     }
+
+    static Dictionary<FieldInfo, object> statics;
 
     public static void Frames(float seconds)
     {
