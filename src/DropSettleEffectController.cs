@@ -152,11 +152,11 @@ public class DropSettleEffectController
         
         if (this._type == DropPrizeType.GOLD)
         {
-            Player.GetInstance().updateGold(item.count);
+            Player.GetInstance().updateGold(item.count, false);
         }
         else if (this._type == DropPrizeType.DIAMOND)
         {
-            Player.GetInstance().updateDiamond((int) item.count);
+            Player.GetInstance().updateDiamond((int) item.count, false);
         }
     }
 

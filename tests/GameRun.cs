@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -51,5 +52,32 @@ public static class GameRun
         Fresh(keepSave);
         Host.Scenes.BuildLoading();
         Frames(3);
+    }
+
+    public static GameObject Find(string name)
+    {
+        return EngineLoop.Roots.Select(g => Find(g.transform, name)).FirstOrDefault(g => g != null);
+    }
+
+    static GameObject Find(Transform t, string name)
+    {
+        if (!t.gameObject.activeInHierarchy) return null;
+        if (t.name == name) return t.gameObject;
+        foreach (Transform child in t)
+        {
+            var found = Find(child, name);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The HUD view of MainUIView.
+    /// </summary>
+    public static FairyGUI.GComponent Hud => EngineLoop.Roots.First(g => g.name == "HUD").GetComponent<FairyGUI.UIPanel>().ui;
+
+    public static void Run(string command)
+    {
+        Host.Commands.Run(command);
     }
 }

@@ -5,7 +5,7 @@ using Xunit;
 
 public class StartTests
 {
-    static GameObject Find(string name) => EngineLoop.Roots.FirstOrDefault(g => g.name == name);
+    static GameObject Find(string name) => GameRun.Find(name);
 
     [Fact]
     public void LoadingScreenFillsItsBarThenBuildsMainScene()

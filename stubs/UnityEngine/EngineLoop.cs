@@ -40,6 +40,7 @@ namespace UnityEngine
         internal static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        static double clock;
         static string guiPressed;
         static bool inGui;
 
@@ -51,7 +52,8 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.deltaTime = dt;
-            Time.time += dt;
+            clock += dt;
+            Time.time = (float)clock;
             Time.frameCount++;
             behaviours.RemoveAll(b => b.destroyed);
             foreach (var op in loads.ToArray()) op.Advance();
@@ -95,6 +97,7 @@ namespace UnityEngine
             iTween.tweens.Clear();
             Resources.cache.Clear();
             Time.time = Time.deltaTime = 0;
+            clock = 0;
             Time.frameCount = 0;
             Application.targetFrameRate = -1;
             Screen.ResetDefaults();
