@@ -1238,7 +1238,7 @@ public class mainController : MonoBehaviour
             }
             if (person != null)
             {
-                person.transform.SetParent(personPos);
+                person.transform.SetParent(personPos, false);
             }
         }
     }
