@@ -16,10 +16,8 @@ public class ProgressionTests
     static GComponent Item(string name) => GameRun.Hud.GetChild(name).asCom;
     static T[] Windows<T>() => Enumerable.Range(0, GRoot.inst.numChildren).Select(GRoot.inst.GetChildAt).OfType<T>().ToArray();
 
-    static bool Click(string path)
-    {
-        return StageRuntime.Click(path);
-    }
+    // The host's `click`, which is refused (false) for hidden, untouchable or disabled objects.
+    static bool Click(string path) => StageRuntime.Click(path);
 
     /// <summary>
     /// A new player makes the save (opening animation seen; a first launch when the section's house record is
@@ -183,6 +181,7 @@ public class ProgressionTests
         Assert.True(Click("switch_chapter"));
         GameRun.Frames(0.5f);
         Assert.Equal(102, Player.getCurSectionId());
+        Assert.Single(Windows<Window>(), w => w.GetType().Name == "ChapterSectionTipsView");
         Assert.Equal(gold, Player.getGold());
         Assert.Equal(0, Top.GetChild("section_progress").asProgress.value);
         Assert.Null(GameRun.Find("Cutscenes(Clone)"));
