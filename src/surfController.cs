@@ -18,6 +18,7 @@ public class surfController : attackBaseController
     public void playSurfCb(Vector3 downPoint,float harmNum)
     {
         playSpeedUp();
+        setHarmNum(harmNum);
     }
 
 
