@@ -51,6 +51,8 @@ namespace UnityEngine
         // One frame.
         public static void Step(float dt)
         {
+            // Destroys asked for between frames (a host click, as in Unity's UI update) land before this frame's physics.
+            RunDestroys();
             Time.deltaTime = dt;
             clock += dt;
             Time.time = (float)clock;
