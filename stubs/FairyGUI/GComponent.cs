@@ -1,5 +1,5 @@
 // Stand-in for FairyGUI's GComponent, Controller and Transition: a container with named children,
-// controllers (page indices) and transitions (a duration, then a callback).
+// controllers (page indices, display gears) and transitions (a duration, then a callback).
 using System;
 using System.Collections.Generic;
 using FairyGUI.Utils;
@@ -112,7 +112,17 @@ namespace FairyGUI
             {
                 if (value < -1 || value >= pageCount) throw new IndexOutOfRangeException("" + value);
                 _selectedIndex = value;
+                foreach (var g in _gears) g.Key.visible = Array.IndexOf(g.Value, value) >= 0;
             }
+        }
+
+        // Display gears: children shown only on some pages.
+        private readonly List<KeyValuePair<GObject, int[]>> _gears = new List<KeyValuePair<GObject, int[]>>();
+
+        internal void AddGear(GObject obj, int[] pages)
+        {
+            _gears.Add(new KeyValuePair<GObject, int[]>(obj, pages));
+            obj.visible = Array.IndexOf(pages, _selectedIndex) >= 0;
         }
     }
 

@@ -146,7 +146,11 @@ namespace FairyGUI
             foreach (JObject t in node["transitions"] ?? new JArray())
                 com.transitions.Add(new Transition(com, (string)t["name"], (float?)t["duration"] ?? 0));
             foreach (JObject child in node["children"] ?? new JArray())
-                com.AddChild(BuildChild(child, pkgName));
+            {
+                var c = com.AddChild(BuildChild(child, pkgName));
+                // "gearDisplay": {"controller": name, "pages": [..]} shows the child only on those pages of its parent's controller.
+                if (child["gearDisplay"] is JObject gear) com.GetController((string)gear["controller"]).AddGear(c, gear["pages"].Values<int>().ToArray());
+            }
             // Text and icon set before the title and icon children existed go to them now.
             if (com is GButton btn)
             {
