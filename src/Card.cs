@@ -3,7 +3,8 @@ using FairyGUI.Utils;
 using NotificationCenter;
 
 /// <summary>
-/// A turn card of ui://dafanpai/CardComponent: the back is "n0", the front "icon" shows the prize.
+/// A turn card of ui://dafanpai/CardComponent: the back is "n0", the front "icon" and the prize in
+/// "title" show only while it is open.
 /// Turning flips it open in 0.8 s, grants the prize (type 0 is gold, 1 is diamond, as in
 /// PrizeAlert) and posts "card_opened".
 /// </summary>
@@ -34,7 +35,7 @@ public class Card : GButton
             GTween.Kill(this);
             _turning = false;
             _opened = value;
-            _front.visible = value;
+            _front.visible = GetChild("title").visible = value;
             _back.visible = !value;
         }
     }
