@@ -90,9 +90,13 @@ public class PrizeTests
         float start = Time.time;
         while (Ui("button_chaojizainan") == null && Time.time < start + 125) Idle(1);
         Assert.InRange(Time.time - start, 119, 121);
+        var main = GameRun.Find("Main Camera").GetComponent<mainController>();
+        Func<string> standing = () => main.houseObjArr.Find(h => h.GetComponent<houseBuildController>().getHouseStatusScale() < 1).name;
+        Run("tap " + standing());
+        GameRun.Frames(0.1f);
+        Assert.NotNull(GameRun.Find("click_lightning(Clone)"));
         Idle(15);
         Assert.InRange(((GImage)Ui("button_chaojizainan/mask")).fillAmount, 0.45f, 0.55f);
-        var main = GameRun.Find("Main Camera").GetComponent<mainController>();
 
         Run("click button_chaojizainan");
         GameRun.Frames(0.5f);
@@ -110,15 +114,15 @@ public class PrizeTests
         Assert.Null(Ui("button_chaojizainan"));
         Assert.NotNull(GameRun.Find("super_lightning(Clone)"));
         Assert.NotNull(Ui("buff_countdown_3"));
+        Run("tap " + standing());
+        GameRun.Frames(0.1f);
+        Assert.Null(GameRun.Find("click_lightning(Clone)"));
         double gold = Player.getGold();
         float hp = Player.getSectionCurHp(Player.getCurSectionId());
         GameRun.Frames(5);
         Assert.True(Player.getGold() > gold);
         Assert.True(Player.getSectionCurHp(Player.getCurSectionId()) < hp);
         Assert.Null(GameRun.Find("lightning_01(Clone)"));
-        Run("tap house_1");
-        GameRun.Frames(0.1f);
-        Assert.Null(GameRun.Find("click_lightning(Clone)"));
 
         GameRun.Frames(15.5f);
         Assert.False(main.disasterStatus);
