@@ -44,6 +44,7 @@ namespace UnityEngine
                 var c = go.AddRaw(type);
                 c.ReadPlain(jc);
                 if (jc["enabled"] != null && c is Behaviour b) b.enabled = (bool)jc["enabled"];
+                if (jc["enabled"] != null && c is Collider col) col.enabled = (bool)jc["enabled"];
                 if (jc["fields"] is JObject f) fields.Add((c, f));
             }
             foreach (JObject child in j["children"] ?? new JArray()) Node(child, go.transform, null, fields);
