@@ -1,5 +1,5 @@
 // Stand-in for FairyGUI's GComponent, Controller and Transition: a container with named children,
-// controllers (page indices) and transitions (a duration, then a callback).
+// controllers (page indices, with display gears showing a child on some pages) and transitions (a duration, then a callback).
 using System;
 using System.Collections.Generic;
 using FairyGUI.Utils;
@@ -95,6 +95,7 @@ namespace FairyGUI
     public class Controller
     {
         private int _selectedIndex;
+        internal readonly List<KeyValuePair<GObject, int[]>> gears = new List<KeyValuePair<GObject, int[]>>();
 
         public string name { get; }
         public int pageCount { get; }
@@ -112,6 +113,7 @@ namespace FairyGUI
             {
                 if (value < -1 || value >= pageCount) throw new IndexOutOfRangeException("" + value);
                 _selectedIndex = value;
+                foreach (var g in gears) g.Key.visible = Array.IndexOf(g.Value, value) >= 0;
             }
         }
     }

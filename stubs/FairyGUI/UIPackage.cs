@@ -146,7 +146,15 @@ namespace FairyGUI
             foreach (JObject t in node["transitions"] ?? new JArray())
                 com.transitions.Add(new Transition(com, (string)t["name"], (float?)t["duration"] ?? 0));
             foreach (JObject child in node["children"] ?? new JArray())
-                com.AddChild(BuildChild(child, pkgName));
+            {
+                var obj2 = com.AddChild(BuildChild(child, pkgName));
+                // "gearDisplay":["c1",0]: shown only on those pages of this component's controller.
+                var gear = child["gearDisplay"] as JArray;
+                var ctl = gear != null ? com.GetController((string)gear[0]) : null;
+                if (ctl == null) continue;
+                ctl.gears.Add(new KeyValuePair<GObject, int[]>(obj2, gear.Skip(1).Select(t => (int)t).ToArray()));
+                ctl.selectedIndex = ctl.selectedIndex;
+            }
             // Text and icon set before the title and icon children existed go to them now.
             if (com is GButton btn)
             {
