@@ -54,8 +54,7 @@ public class ChapterTests
         var target = houses.First(h => h.getHouseStatusScale() < 1);
         float before = target.getCurHp();
         double gold = Player.GetInstance().getGold();
-        System.Threading.Thread.Sleep(210);
-        GameRun.Run("tap " + target.name);
+        GameRun.Tap(target.name);
         GameRun.Frames(0.1f);
 
         Assert.False(GameRun.Find(click).GetComponent<attackBaseController>().getHarmStatus());

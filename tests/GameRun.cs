@@ -76,6 +76,28 @@ public static class GameRun
     /// </summary>
     public static FairyGUI.GComponent Hud => EngineLoop.Roots.First(g => g.name == "HUD").GetComponent<FairyGUI.UIPanel>().ui;
 
+    /// <summary>
+    /// Runs frames until the condition holds; false after the given seconds.
+    /// </summary>
+    public static bool Until(Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Step)
+        {
+            if (done()) return true;
+            EngineLoop.Step(Step);
+        }
+        return done();
+    }
+
+    /// <summary>
+    /// A tap that counts: the game takes taps 200 ms of real time apart, from the Player's creation on.
+    /// </summary>
+    public static void Tap(string name)
+    {
+        System.Threading.Thread.Sleep(210);
+        Run("tap " + name);
+    }
+
     public static void Run(string command)
     {
         Host.Commands.Run(command);

@@ -140,8 +140,7 @@ public class PanelTests
         Assert.All(houses, h => Assert.Equal(10, h.getCurHp()));
 
         // Taps count only 200 ms (real time) after the last one.
-        System.Threading.Thread.Sleep(210);
-        Run("tap house_1");
+        GameRun.Tap("house_1");
         GameRun.Frames(2);
         Assert.Equal(9, houses.Single(h => h.name == "house_1").getCurHp());
         Assert.Equal(gold, player.getGold());

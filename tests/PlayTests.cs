@@ -16,12 +16,6 @@ public class PlayTests
     static double Gold => Player.GetInstance().getGold();
     static GameObject Runner => Find("run001(Clone)") ?? Find("run002(Clone)");
 
-    // A tap that counts: the 200 ms tap throttle also runs from the Player's creation, and frames run faster than real time.
-    static void Tap(string name)
-    {
-        System.Threading.Thread.Sleep(200);
-        GameRun.Run("tap " + name);
-    }
 
     // The level after the opening animation, a few seconds before the first wave.
     static void Level()
@@ -64,14 +58,14 @@ public class PlayTests
     public void TapsStrikeTheTappedHouseOrARandomOne()
     {
         Level();
-        Tap("house_4");
+        GameRun.Tap("house_4");
         GameRun.Frames(0.5f);
         Assert.Equal(25f, House("house_4").getCurHp());
         Assert.Equal(25, Gold);
         Assert.True(Popup("+25"));
 
         float total = TotalHp;
-        Tap("panel");
+        GameRun.Tap("panel");
         GameRun.Frames(0.5f);
         Assert.Equal(total - 25, TotalHp);
         Assert.Equal(50, Gold);
@@ -81,14 +75,14 @@ public class PlayTests
     public void ASecondTapWithin200msDoesNothing()
     {
         Level();
-        Tap("house_1");
+        GameRun.Tap("house_1");
         GameRun.Run("tap house_1");
         GameRun.Run("tap panel");
         GameRun.Frames(0.5f);
         Assert.Equal(170 - 25, TotalHp);
         Assert.Equal(25, Gold);
 
-        Tap("house_1");
+        GameRun.Tap("house_1");
         GameRun.Frames(0.5f);
         Assert.Equal(0f, House("house_1").getCurHp());
     }
@@ -98,7 +92,7 @@ public class PlayTests
     {
         Level();
         // 25 damage takes house_1 to its second stage: its linked villager flees and people run out.
-        Tap("house_1");
+        GameRun.Tap("house_1");
         GameRun.Frames(0.5f);
         var villager = Find("personHouse").GetComponent<personHouseController>();
         Assert.True(villager.getPersonStatus());

@@ -41,10 +41,6 @@ public class ProgressionTests
         GameRun.Start(keepSave: true);
     }
 
-    static void FramesUntil(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += GameRun.Step) EngineLoop.Step(GameRun.Step);
-    }
 
     [Fact]
     public void GoldGainShowsOneSplashCreditedOnceThenCoinsCountTheLabelUp()
@@ -73,7 +69,7 @@ public class ProgressionTests
         var bar = Top.GetChild("progress_level").asProgress;
         Assert.Equal(100.0 * (expNum - 1) / expNum, bar.value, 3);
 
-        FramesUntil(() => bar.value >= 100, 20);
+        GameRun.Until(() => bar.value >= 100, 20);
         Assert.Equal(1, Top.GetController("level_up").selectedIndex);
         Assert.Equal(1, Player.getLevelPrize());
 
@@ -97,7 +93,7 @@ public class ProgressionTests
     public void ExpIsDroppedWhileALevelPrizeIsPending()
     {
         StartSaved(("infoStr", "curExp", 10), ("infoStr", "levelPrize", 1));
-        FramesUntil(() => Player.getGold() > 0, 15);
+        GameRun.Until(() => Player.getGold() > 0, 15);
         Assert.True(Player.getGold() > 0);
         Assert.Equal(10, Player.getCurExp());
         Assert.Equal(1, Player.getLevelPrize());
@@ -166,7 +162,7 @@ public class ProgressionTests
     {
         StartSaved(("houseStr", "houseObjArr[0].houseHpArr", new float[] { 1, 0, 0, 0 }), ("infoStr", "gold", 77.0));
         var button = GameRun.Hud.GetChild("switch_chapter");
-        FramesUntil(() => button.visible, 20);
+        GameRun.Until(() => button.visible, 20);
         Assert.True(button.visible);
         Assert.True(Player.isCurrentSectionDestroyed());
         Assert.NotNull(GameRun.Find("Cutscenes(Clone)"));

@@ -16,29 +16,13 @@ public class StartLevelTests
 
     static GComponent Top => GameRun.Hud.GetChild("frame_top").asCom;
 
-    // A tap that counts: the 200 ms tap throttle also runs from the Player's creation, and frames run faster than real time.
-    static void Tap(string name)
-    {
-        System.Threading.Thread.Sleep(200);
-        GameRun.Run("tap " + name);
-    }
 
-    // Runs frames until the condition holds; false after the given seconds.
-    static bool Until(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds; t += GameRun.Step)
-        {
-            if (done()) return true;
-            EngineLoop.Step(GameRun.Step);
-        }
-        return done();
-    }
 
     static void Restart()
     {
         GameRun.Fresh(keepSave: true);
         Host.Scenes.BuildLoading();
-        Assert.True(Until(() => Find("houses_1(Clone)") != null, 3));
+        Assert.True(GameRun.Until(() => Find("houses_1(Clone)") != null, 3));
     }
 
     [Fact]
@@ -46,11 +30,11 @@ public class StartLevelTests
     {
         GameRun.Fresh();
         Host.Scenes.BuildLoading();
-        Assert.True(Until(() => Find("houses_1(Clone)") != null, 3));
+        Assert.True(GameRun.Until(() => Find("houses_1(Clone)") != null, 3));
         Assert.True(Opening());
         Assert.Equal(1, PlayerPrefs.GetInt("is_opening_animation_played"));
 
-        Assert.True(Until(() => !Opening(), 4));
+        Assert.True(GameRun.Until(() => !Opening(), 4));
         GameRun.Frames(0.2f);
         Assert.Equal("Lv.1", Top.GetChild("level").asTextField.shownText);
 
@@ -90,13 +74,13 @@ public class StartLevelTests
     {
         GameRun.Start();
         GameRun.Frames(1);
-        Tap("house_2");
+        GameRun.Tap("house_2");
         GameRun.Frames(0.5f);
         Assert.Equal(15f, House("house_2").getCurHp());
         GameRun.Run("pause");
 
         Restart();
-        Assert.True(Until(() => Find("open_1(Clone)") != null, 1));
+        Assert.True(GameRun.Until(() => Find("open_1(Clone)") != null, 1));
         var house = House("house_2");
         Assert.Equal(15f, house.getCurHp());
         Assert.Equal(0, house.statusIndex);
@@ -111,9 +95,9 @@ public class StartLevelTests
 
         // Waves wait for the open animation's playOverCb, which also removes it.
         Assert.NotNull(Find("open_1(Clone)"));
-        Assert.True(Until(() => Find("open_1(Clone)") == null, 2));
+        Assert.True(GameRun.Until(() => Find("open_1(Clone)") == null, 2));
         float total = Houses.Sum(h => House(h).getCurHp());
-        Assert.True(Until(() => Houses.Sum(h => House(h).getCurHp()) < total, 6));
+        Assert.True(GameRun.Until(() => Houses.Sum(h => House(h).getCurHp()) < total, 6));
     }
 
     [Fact]
@@ -121,9 +105,9 @@ public class StartLevelTests
     {
         GameRun.Start();
         GameRun.Frames(1);
-        Tap("house_2");
-        Assert.True(Until(() => Player.GetInstance().getCurExp() > 0, 6));
-        Tap("house_3");
+        GameRun.Tap("house_2");
+        Assert.True(GameRun.Until(() => Player.GetInstance().getCurExp() > 0, 6));
+        GameRun.Tap("house_3");
         GameRun.Frames(0.5f);
         Assert.Equal(60, Player.GetInstance().getGold());
 
