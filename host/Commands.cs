@@ -38,11 +38,17 @@ namespace Host
             return !EngineLoop.QuitRequested;
         }
 
-        // Frames of 1/FrameRate seconds of game time.
+        // Frames of 1/FrameRate seconds, kept to real time, so the game's own clocks (DateTime.Now) move with them.
         public static void Wait(float seconds)
         {
-            float end = Time.time + seconds;
-            while (Time.time < end - 1e-4f && !EngineLoop.QuitRequested) EngineLoop.Step(1f / EngineLoop.FrameRate);
+            float start = Time.time, end = start + seconds;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (Time.time < end - 1e-4f && !EngineLoop.QuitRequested)
+            {
+                EngineLoop.Step(1f / EngineLoop.FrameRate);
+                long ahead = (long)((Time.time - start) * 1000) - clock.ElapsedMilliseconds;
+                if (ahead > 0) System.Threading.Thread.Sleep((int)ahead);
+            }
         }
 
         // The Android side's message to SDKWrapper.MessageHandler.
