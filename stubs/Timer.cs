@@ -86,7 +86,6 @@ public class Timer
         return elapsedBeforeCancel ?? elapsedBeforePause ?? Math.Min(Now - startTime, duration);
     }
 
-    public float GetTimeRemaining() => duration - GetTimeElapsed();
 
     // Called once per frame by the engine loop.
     internal static void UpdateAllTimers()

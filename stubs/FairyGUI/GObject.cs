@@ -134,7 +134,6 @@ namespace FairyGUI
             return new Rect(pt.x, pt.y, rect.width, rect.height);
         }
 
-        public GTweener TweenMove(Vector2 endValue, float duration) { return GTween.To(xy, endValue, duration).SetTarget(this, TweenPropType.XY); }
         public GTweener TweenMoveX(float endValue, float duration) { return GTween.To(x, endValue, duration).SetTarget(this, TweenPropType.X); }
         public GTweener TweenMoveY(float endValue, float duration) { return GTween.To(y, endValue, duration).SetTarget(this, TweenPropType.Y); }
         public GTweener TweenScale(Vector2 endValue, float duration) { return GTween.To(scale, endValue, duration).SetTarget(this, TweenPropType.Scale); }

@@ -26,7 +26,6 @@ namespace FairyGUI
         public void SetContentScaleFactor(int designResolutionX, int designResolutionY, UIContentScaler.ScreenMatchMode screenMatchMode) { }
 
         public void ShowWindow(Window win) { AddChild(win); }
-        public void HideWindow(Window win) { win.Hide(); }
         public void HideWindowImmediately(Window win) { if (win.parent != null) win.parent.RemoveChild(win); }
 
         public void EnableSound() { soundEnabled = true; }

@@ -36,11 +36,6 @@ namespace FairyGUI
             foreach (var t in StageRuntime.tweeners.ToArray())
                 if (t.target != null && t.target == target) t.Kill();
         }
-
-        public static bool IsTweening(object target)
-        {
-            return StageRuntime.tweeners.Exists(t => t.target != null && t.target == target);
-        }
     }
 
     public class GTweener

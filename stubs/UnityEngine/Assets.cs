@@ -25,7 +25,6 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { name = source.name; foreach (var kv in source.textures) textures[kv.Key] = kv.Value; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
@@ -40,11 +39,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool mute { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
     }
 
     public class Renderer : Component

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => EngineLoop.ScheduleDestroy(obj, 0);
         public static void Destroy(Object obj, float t) => EngineLoop.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Prefabs.Clone(original);
         public static Object Instantiate(Object original) => Prefabs.Clone(original);

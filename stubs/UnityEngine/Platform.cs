@@ -10,10 +10,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
         public static float realtimeSinceStartup => time;
-        public static float timeScale { get; set; } = 1;
     }
 
     // One line per message on standard output; errors prefixed "ERROR: ".
@@ -29,7 +26,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write("ERROR: ", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write("ERROR: ", string.Format(format, args));
         // The exception with its stack, without the frames of the reflection call that delivered the message.
         public static void LogException(Exception exception) => Write("ERROR: ", string.Join("\n", exception.ToString().Split('\n')
             .Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_") && !l.Contains(" System.RuntimeMethodHandle."))));
@@ -46,18 +42,11 @@ namespace UnityEngine
         public static int width { get; private set; }
         public static int height { get; private set; }
         public static int sleepTimeout { get; set; }
-        public static float dpi => 320;
         // The device: 1080x1920.
         public static Resolution currentResolution => new Resolution { width = 1080, height = 1920, refreshRate = 60 };
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
         internal static void ResetDefaults() { width = 1080; height = 1920; sleepTimeout = -2; }
         static Screen() { ResetDefaults(); }
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
@@ -67,7 +56,6 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         // Ends the host after the current frame.
         public static void Quit() { EngineLoop.QuitRequested = true; }
     }
@@ -88,7 +76,6 @@ namespace UnityEngine
     {
         // True in the OnGUI pass after the host pressed this label.
         public static bool Button(string text, params GUILayoutOption[] options) => EngineLoop.GuiButton(text);
-        public static void Label(string text, params GUILayoutOption[] options) { }
     }
 
     // Java calls go to standard output: "JNI class.method(arg1, arg2)".

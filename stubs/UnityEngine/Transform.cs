@@ -19,7 +19,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return lp; } set { lp = value; } }
         public Quaternion localRotation { get { return lr; } set { lr = value; } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
-        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -53,7 +52,6 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public Transform parent { get { return parentField; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (!(t.parentField is null)) t = t.parentField; return t; } }
@@ -83,7 +81,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => parentField is null ? 0 : parentField.children.IndexOf(this);
 
         // Direct child by name, or an "a/b" path; inactive children too.
         public Transform Find(string path)
