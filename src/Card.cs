@@ -1,28 +1,17 @@
 using FairyGUI;
-using FairyGUI.Utils;
 using NotificationCenter;
 
 /// <summary>
-/// A turn card of ui://dafanpai/CardComponent: the back is "n0", the front "icon" and the prize in
-/// "title" show only while it is open.
-/// Turning flips it open in 0.8 s, grants the prize (type 0 is gold, 1 is diamond, as in
+/// A card of the turn-card round (ui://dafanpai/CardComponent). Face down it shows its "back"; open, its "face" and
+/// the prize count as its title. Turning takes 0.8 s, then grants the prize (type 0 is gold, 1 is diamond, as in
 /// PrizeAlert) and posts "card_opened".
 /// </summary>
 public class Card : GButton
 {
-    private GObject _back;
-    private GObject _front;
+    private GTweener _turning;
     private bool _opened;
-    private bool _turning;
     private int _prizeType;
     private int _prizeCount;
-
-    public override void ConstructFromXML(XML xml)
-    {
-        base.ConstructFromXML(xml);
-        _back = GetChild("n0");
-        _front = GetChild("icon");
-    }
 
     public bool opened
     {
@@ -32,11 +21,12 @@ public class Card : GButton
         }
         set
         {
-            GTween.Kill(this);
-            _turning = false;
+            // Setting it stops a turn under way, so a card dealt again never pays the last round.
+            _turning?.Kill();
+            _turning = null;
             _opened = value;
-            _front.visible = GetChild("title").visible = value;
-            _back.visible = !value;
+            GetChild("face").visible = GetChild("title").visible = value;
+            GetChild("back").visible = !value;
         }
     }
 
@@ -48,16 +38,15 @@ public class Card : GButton
     }
 
     /// <summary>
-    /// Returns false while the card is flipping or already open.
+    /// Returns false while the card is turning or already open.
     /// </summary>
     public bool Turn()
     {
-        if (_turning || _opened)
+        if (_turning != null || _opened)
         {
             return false;
         }
-        _turning = true;
-        GTween.To(0, 1, 0.8f).SetTarget(this).OnComplete(() => {
+        _turning = GTween.To(0, 1, 0.8f).OnComplete(() => {
             opened = true;
             if (_prizeType == PrizeAlert.PrizeType.GOLD)
             {

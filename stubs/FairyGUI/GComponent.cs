@@ -54,7 +54,7 @@ namespace FairyGUI
 
         public GObject GetChildAt(int index)
         {
-            if (index < 0 || index >= children.Count) throw new ArgumentOutOfRangeException(nameof(index), "Invalid child index " + index);
+            if (index < 0 || index >= children.Count) throw new ArgumentOutOfRangeException(nameof(index), name + " has no child at " + index);
             return children[index];
         }
 

@@ -40,8 +40,16 @@ namespace FairyGUI
         private static Stage _inst;
 
         public static Stage inst { get { return _inst ?? (_inst = new Stage()); } }
-        // Taps on the scene come from the host apart from UI clicks, so none lands on the UI.
-        public static bool isTouchOnUI { get { return false; } }
+        // A tap lands on the UI while a modal window is shown, its modal layer covering the screen.
+        public static bool isTouchOnUI
+        {
+            get
+            {
+                for (int i = 0; i < GRoot.inst.numChildren; i++)
+                    if (GRoot.inst.GetChildAt(i) is Window win && win.modal && win.visible) return true;
+                return false;
+            }
+        }
         public float z { get; set; }
 
         internal static void Reset() { _inst = null; }

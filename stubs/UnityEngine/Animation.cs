@@ -142,7 +142,7 @@ namespace UnityEngine
         void Switch(string stateName)
         {
             var c = clips.FirstOrDefault(x => x.name == stateName);
-            if (c == null) Debug.LogWarning("Animator.GotoState: State could not be found: " + stateName + " on " + name);
+            if (c == null) Debug.LogWarning(name + " has no animation state " + stateName);
             else clock.Play(c);
         }
     }

@@ -56,8 +56,13 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isPlaying => true;
-        // Ends the host after the current frame.
-        public static void Quit() { EngineLoop.QuitRequested = true; }
+        // Sends OnApplicationQuit and ends the host after the current frame.
+        public static void Quit()
+        {
+            if (EngineLoop.QuitRequested) return;
+            EngineLoop.QuitRequested = true;
+            EngineLoop.Broadcast("OnApplicationQuit");
+        }
     }
 
     public static class Input

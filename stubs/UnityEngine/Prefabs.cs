@@ -133,7 +133,7 @@ namespace UnityEngine
         // the tree remapped, then runs Awake on the active part.
         internal static Object Clone(Object original)
         {
-            if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!Object.Alive(original)) throw new ArgumentException("Instantiate was given no object to copy.");
             var src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
             {
