@@ -58,7 +58,7 @@ namespace Host
             (go != null ? go.GetComponent<SDKWrapper>() : SDKWrapper.Instance).MessageHandler(json);
         }
 
-        // Active objects, indented by depth, with tag, world position and components (a playing AudioSource with its clip).
+        // Active objects, indented by depth, with tag, world position and components (a playing AudioSource with its clip, and muted when it is).
         public static string Scene()
         {
             var sb = new StringBuilder();
@@ -72,7 +72,7 @@ namespace Host
             sb.Append(' ', depth * 2).Append(t.name);
             if (t.tag != "Untagged") sb.Append(" #").Append(t.tag);
             sb.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##}, {2:0.##})", p.x, p.y, p.z));
-            var comps = t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c is AudioSource a && a.isPlaying ? "AudioSource(" + a.clip.name + ")" : c.GetType().Name).ToArray();
+            var comps = t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c is AudioSource a && a.isPlaying ? "AudioSource(" + a.clip.name + (a.mute ? ", muted)" : ")") : c.GetType().Name).ToArray();
             if (comps.Length > 0) sb.Append(" [").Append(string.Join(", ", comps)).Append(']');
             sb.Append('\n');
             foreach (Transform child in t) if (child.gameObject.activeSelf) Scene(child, depth + 1, sb);

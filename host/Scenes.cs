@@ -16,19 +16,17 @@ namespace Host
             go.SetActive(true);
         }
 
-        // Main Camera (mainController, camera, audio), the HUD (MainUIView) and the AudioManager.
+        // Main Camera (mainController, camera, and the AudioManager with the music source, the one the mute switch mutes,
+        // and the effect source) and the HUD (MainUIView).
         public static void BuildMain()
         {
             EngineLoop.onLoadScene = Load;
-            var audio = Inactive("AudioManager");
-            audio.AddComponent<AudioSource>();
-            var effect = audio.AddComponent<AudioSource>();
-            audio.AddComponent<AudioManager>().audioSourceEffect = effect;
-
             var camera = Inactive("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<AudioSource>();
+            var effect = camera.AddComponent<AudioSource>();
+            camera.AddComponent<AudioManager>().audioSourceEffect = effect;
             camera.AddComponent<mainController>().cameraObj = camera;
 
             var hud = Inactive("HUD");
@@ -36,12 +34,11 @@ namespace Host
             hud.AddComponent<MainUIView>();
 
             // All Awakes here; the Starts come with the first frame, mainController's first.
-            audio.SetActive(true);
             camera.SetActive(true);
             hud.SetActive(true);
         }
 
-        // startGame with three cubes (Rigidbody and BoxCollider each, 3 apart on x; no ground, so no gravity) and a sphere.
+        // startGame with three cubes (Rigidbody, BoxCollider and colliderForce each, 3 apart on x; no ground, so no gravity) and a sphere.
         public static void BuildCollide()
         {
             EngineLoop.onLoadScene = Load;
@@ -58,6 +55,7 @@ namespace Host
                 cube.transform.position = new Vector3(3 - 3 * i, 0, 0);
                 cube.AddComponent<BoxCollider>();
                 cube.AddComponent<Rigidbody>().useGravity = false;
+                cube.AddComponent<colliderForce>();
                 script.cubeObjArr[i] = cube;
             }
             script.sphereObj = new GameObject("Sphere");

@@ -37,10 +37,10 @@ public class PanelTests2
         Assert.True(Click("button_mute"));
         Assert.True(Click("button_vibrate"));
         Assert.True(PlayerPrefs.GetInt("is_mute") == 1 && PlayerPrefs.GetInt("is_vibrate") == 1);
-        Assert.True(Camera.main.GetComponent<AudioSource>().mute && !GRoot.inst.soundEnabled);
+        Assert.True(AudioManager.Instance.bgAudioSource.mute && !GRoot.inst.soundEnabled);
 
         Start(keepSave: true);
-        Assert.True(Camera.main.GetComponent<AudioSource>().mute && !PlatformManager.Instance.IsVibrate());
+        Assert.True(AudioManager.Instance.bgAudioSource.mute && !PlatformManager.Instance.IsVibrate());
         Open("frame_top/button_setting");
         var panel = Window<SettingPanel>().contentPane;
         Assert.True(panel.GetChild("button_mute").asButton.selected);
@@ -48,7 +48,7 @@ public class PanelTests2
 
         Assert.True(Click("button_mute"));
         Assert.Equal(0, PlayerPrefs.GetInt("is_mute"));
-        Assert.True(!Camera.main.GetComponent<AudioSource>().mute && GRoot.inst.soundEnabled);
+        Assert.True(!AudioManager.Instance.bgAudioSource.mute && GRoot.inst.soundEnabled);
     }
 
     [Fact]

@@ -22,9 +22,7 @@ public class StartTests
 
         Assert.True(seen.Max() >= 90 && seen.Max() > seen.Min());
         Assert.Null(Find("Loading"));
-        Assert.NotNull(Find("Main Camera").GetComponent<mainController>());
-        Assert.NotNull(Find("HUD").GetComponent<MainUIView>());
-        Assert.NotNull(Find("AudioManager").GetComponent<AudioManager>());
+        Assert.True(GameRun.Until(() => GameRun.Hud.GetChild("frame_top").asCom.GetChild("level").asTextField.shownText == "Lv.1", 5));
     }
 
     [Fact]
@@ -41,7 +39,7 @@ public class StartTests
         Assert.Equal(third, cubes[2].transform.position);
 
         Host.Commands.Run("gui collide2 game");
-        GameRun.Frames(1);
-        Assert.True(cubes[2].transform.position.x > third.x);
+        GameRun.Frames(2);
+        Assert.True(cubes[1].transform.position.x > 0);
     }
 }

@@ -375,8 +375,10 @@ namespace UnityEngine
             }
             else if (a.attachedRigidbody != null || b.attachedRigidbody != null)
             {
-                SendAll(a.go, "OnCollision" + phase, new Collision(a, b));
-                SendAll(b.go, "OnCollision" + phase, new Collision(b, a));
+                // Both sides see the velocities from before either handler runs.
+                Collision seenByA = new Collision(a, b), seenByB = new Collision(b, a);
+                SendAll(a.go, "OnCollision" + phase, seenByA);
+                SendAll(b.go, "OnCollision" + phase, seenByB);
             }
         }
     }
