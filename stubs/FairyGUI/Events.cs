@@ -13,9 +13,8 @@ namespace FairyGUI
 
     public class EventContext
     {
-        // The object owning the listener that runs; initiator is the object the event started on.
+        // The object owning the listener that runs.
         public EventDispatcher sender { get; internal set; }
-        public object initiator { get; internal set; }
     }
 
     public class EventListener
@@ -30,14 +29,13 @@ namespace FairyGUI
 
         public void Add(EventCallback0 callback) { _callbacks.Remove(callback); _callbacks.Add(callback); }
         public void Add(EventCallback1 callback) { _callbacks.Remove(callback); _callbacks.Add(callback); }
-        public void Remove(EventCallback0 callback) { _callbacks.Remove(callback); }
         public void Remove(EventCallback1 callback) { _callbacks.Remove(callback); }
 
         // Calls the listeners present when the call starts; one removed meanwhile is skipped.
-        internal void Call(object initiator)
+        internal void Call()
         {
             if (_callbacks.Count == 0) return;
-            var context = new EventContext { sender = _owner, initiator = initiator };
+            var context = new EventContext { sender = _owner };
             foreach (var callback in _callbacks.ToArray())
             {
                 if (!_callbacks.Contains(callback)) continue;

@@ -11,7 +11,6 @@ namespace FairyGUI
 
         public string defaultItem { get; set; }
         public ListItemRenderer itemRenderer { get; set; }
-        public bool isVirtual { get; private set; }
         public int selectedIndex { get; set; } = -1;
 
         // Grows or shrinks the items (reusing removed ones), then renders every item.
@@ -38,10 +37,7 @@ namespace FairyGUI
             }
         }
 
-        public void SetVirtual()
-        {
-            isVirtual = true;
-        }
+        public void SetVirtual() { }
 
         public void RefreshVirtualList()
         {

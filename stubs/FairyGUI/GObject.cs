@@ -46,7 +46,7 @@ namespace FairyGUI
             if (w == _width && h == _height) return;
             _width = w;
             _height = h;
-            _onSizeChanged?.Call(this);
+            _onSizeChanged?.Call();
         }
 
         public float scaleX { get; set; } = 1;
@@ -65,11 +65,11 @@ namespace FairyGUI
         public EventListener onRemovedFromStage { get { return _onRemovedFromStage ?? (_onRemovedFromStage = new EventListener(this)); } }
         public EventListener onSizeChanged { get { return _onSizeChanged ?? (_onSizeChanged = new EventListener(this)); } }
 
-        internal void CallClick(object initiator) { _onClick?.Call(initiator); }
+        internal void CallClick() { _onClick?.Call(); }
         internal void CallStage(bool added)
         {
-            if (added) _onAddedToStage?.Call(this);
-            else _onRemovedFromStage?.Call(this);
+            if (added) _onAddedToStage?.Call();
+            else _onRemovedFromStage?.Call();
         }
 
         // Runs before the object's own added/removed listeners (Window: OnInit and the show animation).

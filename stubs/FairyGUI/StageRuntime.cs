@@ -89,7 +89,7 @@ namespace FairyGUI
             foreach (var o in chain)
             {
                 if (o is GButton b && b.checkMode) b.selected = !b.selected;
-                o.CallClick(target);
+                o.CallClick();
             }
             return true;
         }

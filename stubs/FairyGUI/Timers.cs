@@ -42,16 +42,6 @@ namespace FairyGUI
             item.count = 0;
         }
 
-        public bool Exists(TimerCallback callback)
-        {
-            return _items.Exists(i => i.callback.Equals(callback));
-        }
-
-        public void Remove(TimerCallback callback)
-        {
-            _items.RemoveAll(i => i.callback.Equals(callback));
-        }
-
         // Runs to the first yield now, then one step per Tick (yield return null = next Tick).
         public void StartCoroutine(IEnumerator routine)
         {

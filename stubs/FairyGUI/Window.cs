@@ -48,7 +48,6 @@ namespace FairyGUI
 
         protected virtual void OnInit() { }
         protected virtual void OnShown() { }
-        protected virtual void OnHide() { }
         protected virtual void DoShowAnimation() { OnShown(); }
         protected virtual void DoHideAnimation() { HideImmediately(); }
         protected virtual void closeEventHandler(EventContext context) { Hide(); }
@@ -57,7 +56,7 @@ namespace FairyGUI
         // onAddedToStage listeners run after this.
         internal override void StageHook(bool added)
         {
-            if (!added) { OnHide(); return; }
+            if (!added) return;
             if (!_inited)
             {
                 _inited = true;

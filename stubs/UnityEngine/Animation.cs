@@ -132,12 +132,8 @@ namespace UnityEngine
         }
 
         // States are the clips, by name.
-        public void Play(string stateName) => Switch(stateName);
-        public void Play(string stateName, int layer, float normalizedTime = 0) => Switch(stateName);
         public void CrossFade(string stateName, float normalizedTransitionDuration) => Switch(stateName);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTime = 0) => Switch(stateName);
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0;
 
         void Switch(string stateName)
         {
@@ -152,7 +148,6 @@ namespace UnityEngine
         internal AnimClip clip;
         public float speed = 1;
         public string name => clip.name;
-        public float length => clip.length;
     }
 
     // Legacy Animation: Play(name); with playAutomatically the first clip plays when the object becomes active.
@@ -164,7 +159,6 @@ namespace UnityEngine
         public bool playAutomatically;
 
         public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
-        public bool isPlaying => playing != null;
         public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
 
         public bool Play() => states.Count > 0 && Play(states[0].name);
@@ -206,22 +200,14 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public float simulationSpeed { get { return ps.simSpeed; } set { ps.simSpeed = value; } }
-            public float duration => ps.duration;
-            public bool loop { get { return ps.loop; } set { ps.loop = value; } }
         }
 
         public MainModule main => new MainModule(this);
         public bool isStopped => !playing || !loop && elapsed >= duration - 1e-5f;
-        public bool isPlaying => !isStopped;
 
         public void Play(bool withChildren = true)
         {
             foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) { ps.playing = true; ps.elapsed = 0; }
-        }
-
-        public void Stop(bool withChildren = true)
-        {
-            foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) ps.playing = false;
         }
 
         internal override void OnActivated() { if (playOnAwake) { playing = true; elapsed = 0; } }

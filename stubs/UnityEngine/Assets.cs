@@ -24,41 +24,30 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         public Material() { }
         public Material(Material source) { name = source.name; foreach (var kv in source.textures) textures[kv.Key] = kv.Value; }
-        public Color color { get; set; } = Color.white;
         public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
-    public class AudioClip : Object
-    {
-        public float length => 0;
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool mute { get; set; }
-        public bool loop { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Renderer : Component
     {
         Material _material;
-        public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get; set; }
         // Its own instance, made on first use.
         public Material material
         {
-            get { return _material ?? (_material = sharedMaterial != null ? new Material(sharedMaterial) : new Material()); }
+            get { return _material ?? (_material = new Material()); }
             set { _material = value; }
         }
     }
 
-    public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { }
 
     public class Camera : Behaviour
@@ -175,7 +164,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Save(key, value);
         public static void SetString(string key, string value) => Save(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour (coroutines, Invoke) and the Inspector attributes.
+// Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour (coroutines, Invoke) and the HideInInspector attribute.
 using System;
 using System.Collections;
 using Newtonsoft.Json.Linq;
@@ -61,8 +61,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
         public void Invoke(string methodName, float time) => EngineLoop.invokes.Add(new EngineLoop.Invocation { target = this, method = methodName, due = Time.time + time });
-        public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.target == (object)this);
-        public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -70,20 +68,10 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal float waitUntil;
         internal int lastFrame;
         internal bool done;
     }
 
-    public sealed class WaitForSeconds
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
     // No AttributeUsage: the game puts it on a method too.
     public sealed class HideInInspector : System.Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : System.Attribute { }
 }

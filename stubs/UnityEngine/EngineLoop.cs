@@ -245,7 +245,6 @@ namespace UnityEngine
             try
             {
                 if (!c.routine.MoveNext()) { c.done = true; return false; }
-                c.waitUntil = c.routine.Current is WaitForSeconds w ? Time.time + w.seconds : 0;
                 return true;
             }
             catch (Exception e) { Debug.LogException(e); c.done = true; return false; }
@@ -258,7 +257,7 @@ namespace UnityEngine
             {
                 if (c.done) continue;
                 if (!Object.Alive(c.owner) || !c.owner.go.activeInHierarchy) { c.done = true; continue; }
-                if (c.lastFrame == Time.frameCount || Time.time < c.waitUntil) continue;
+                if (c.lastFrame == Time.frameCount) continue;
                 c.lastFrame = Time.frameCount;
                 Resume(c);
             }

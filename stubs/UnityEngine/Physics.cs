@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Impulse = 1 }
 
     public class Collider : Component
     {
@@ -39,7 +39,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get { return base.center; } set { base.center = value; } }
         public Vector3 size { get { return base.size; } set { base.size = value; } }
     }
 
@@ -53,7 +52,6 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        public Vector3 center { get { return base.center; } set { base.center = value; } }
         internal override bool HasVolume => radius > 0;
 
         internal override (Vector3, Vector3) WorldBounds()
@@ -80,16 +78,11 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        // Impulse, the only mode the game uses: the velocity changes by force / mass at once.
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             float m = mass > 0 ? mass : 1;
-            switch (mode)
-            {
-                case ForceMode.Impulse: velocity += force / m; break;
-                case ForceMode.VelocityChange: velocity += force; break;
-                case ForceMode.Acceleration: velocity += force * Time.deltaTime; break;
-                default: velocity += force * (Time.deltaTime / m); break;
-            }
+            velocity += force / m;
         }
 
         // Gravity (-9.81 on y) when useGravity, drag, then the object moves and turns.
@@ -118,8 +111,6 @@ namespace UnityEngine
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
-        public Vector3 relativeVelocity { get; }
         // The other body's mass times the relative velocity.
         public Vector3 impulse { get; }
 
@@ -127,7 +118,7 @@ namespace UnityEngine
         {
             collider = other;
             Rigidbody a = self.attachedRigidbody, b = other.attachedRigidbody;
-            relativeVelocity = (b != null ? b.velocity : Vector3.zero) - (a != null ? a.velocity : Vector3.zero);
+            var relativeVelocity = (b != null ? b.velocity : Vector3.zero) - (a != null ? a.velocity : Vector3.zero);
             impulse = relativeVelocity * (b != null ? b.mass : 1);
         }
     }

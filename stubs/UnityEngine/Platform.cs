@@ -19,22 +19,18 @@ namespace UnityEngine
         static void Write(string prefix, object message) => Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
 
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("", message);
-        public static void LogWarning(object message, Object context) => Write("", message);
         public static void LogError(object message) => Write("ERROR: ", message);
-        public static void LogError(object message, Object context) => Write("ERROR: ", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write("", string.Format(format, args));
         // The exception with its stack, without the frames of the reflection call that delivered the message.
         public static void LogException(Exception exception) => Write("ERROR: ", string.Join("\n", exception.ToString().Split('\n')
             .Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_") && !l.Contains(" System.RuntimeMethodHandle."))));
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     public static class Screen
@@ -43,7 +39,7 @@ namespace UnityEngine
         public static int height { get; private set; }
         public static int sleepTimeout { get; set; }
         // The device: 1080x1920.
-        public static Resolution currentResolution => new Resolution { width = 1080, height = 1920, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = 1080, height = 1920 };
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
         internal static void ResetDefaults() { width = 1080; height = 1920; sleepTimeout = -2; }
         static Screen() { ResetDefaults(); }
@@ -92,11 +88,7 @@ namespace UnityEngine
         static string Args(object[] args) => string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString()));
         void Write(string method, object[] args) => Console.Out.WriteLine("JNI " + className + "." + method + "(" + Args(args) + ")");
 
-        public void Call(string method, params object[] args) => Write(method, args);
-        public T Call<T>(string method, params object[] args) { Write(method, args); return default(T); }
         public void CallStatic(string method, params object[] args) => Write(method, args);
-        public T CallStatic<T>(string method, params object[] args) { Write(method, args); return default(T); }
-        public T GetStatic<T>(string field) => default(T);
         public void Dispose() { }
     }
 

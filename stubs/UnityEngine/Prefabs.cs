@@ -172,14 +172,14 @@ namespace UnityEngine
             return go;
         }
 
-        // Unity's serialized fields: public or [SerializeField], not [NonSerialized]; dictionaries and delegates stay as
+        // Unity's serialized fields: public, not [NonSerialized]; dictionaries and delegates stay as
         // the constructor left them.
         static void CopyFields(MonoBehaviour from, MonoBehaviour to, Dictionary<Object, Object> map)
         {
             for (var t = from.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !f.IsPublic) continue;
                     if (typeof(IDictionary).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }

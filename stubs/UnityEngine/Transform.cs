@@ -34,9 +34,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale => parentField is null ? ls : Vector3.Scale(parentField.lossyScale, ls);
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -54,7 +51,6 @@ namespace UnityEngine
 
 
         public Transform parent { get { return parentField; } set { SetParent(value, true); } }
-        public Transform root { get { var t = this; while (!(t.parentField is null)) t = t.parentField; return t; } }
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -102,7 +98,6 @@ namespace UnityEngine
         public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
 
         public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
         internal void CopyLocal(Transform t) { lp = t.lp; lr = t.lr; ls = t.ls; }
     }
