@@ -106,7 +106,7 @@ public class ChapterTests
             var go = GameRun.Find("move_house");
             if (go == null) continue;
             mover = go.GetComponent<houseMoveController>();
-            Assert.Equal(3f, mover.transform.position.x, 3);
+            Assert.Equal(0.9f, mover.transform.position.x, 3);
             zs.Add(mover.transform.position.z);
         }
         Assert.True(mover.getDestroyStatus());

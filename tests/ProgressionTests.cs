@@ -68,6 +68,7 @@ public class ProgressionTests
         StartSaved(("infoStr", "curExp", expNum - 1));
         var bar = Top.GetChild("progress_level").asProgress;
         Assert.Equal(100.0 * (expNum - 1) / expNum, bar.value, 3);
+        Assert.False(Click("button_upgrade"));
 
         GameRun.Until(() => bar.value >= 100, 20);
         Assert.Equal(1, Top.GetController("level_up").selectedIndex);
@@ -87,6 +88,7 @@ public class ProgressionTests
         Assert.Equal(2, Player.getLevel());
         Assert.Equal("Lv.2", Top.GetChild("level").asTextField.shownText);
         Assert.Equal(-1, Player.getLevelPrize());
+        Assert.False(Click("button_upgrade"));
     }
 
     [Fact]

@@ -48,6 +48,7 @@ namespace UnityEngine
         }
     }
 
+    public class MeshRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { }
 
     public class Camera : Behaviour
