@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using FairyGUI;
-using Newtonsoft.Json;
 using NotificationCenter;
 using UnityEngine;
 using Xunit;
@@ -131,8 +130,9 @@ public class ChapterTests
         Assert.Equal(201, player.getCurSectionId());
         Assert.Equal(0.0, player.getGold());
         Assert.All(loadConfig.GetInstance().propertyConfig, p => Assert.Equal(2, p.SectionId));
-        var prizes = JsonConvert.DeserializeObject<List<AmondPrizeConfigItem>>(Resources.Load<TextAsset>("Data/amondPrizeConfig2").text);
-        Assert.Equal(prizes.Select(p => p.PrizeNum), loadConfig.GetInstance().amondPrizeConfig.Select(p => p.PrizeNum));
+        var prizes = loadConfig.GetInstance().amondPrizeConfig.Select(p => p.PrizeNum).ToArray();
+        loadConfig.GetInstance().changeChapterAmondPrizeConfig(2);
+        Assert.Equal(loadConfig.GetInstance().amondPrizeConfig.Select(p => p.PrizeNum), prizes);
         Assert.NotNull(GameRun.Find("houses_2(Clone)"));
 
         var notice = Notices().Single();

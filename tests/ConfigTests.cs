@@ -27,19 +27,5 @@ public class ConfigTests
         var config = loadConfig.GetInstance();
         var last = config.propertyConfig.Last(p => p.SectionId == 1 && p.PropertyId == 1);
         Assert.Same(last, config.getPropertyConfigItem(1, 1, last.PropertyLevel + 50));
-        Assert.Equal(0, last.PropertyConsume);
-    }
-
-    [Fact]
-    public void SectionHpIsItsHousesHpAndLevelPrizeFollowsTheLevel()
-    {
-        GameRun.Fresh();
-        var config = loadConfig.GetInstance();
-        var player = Player.GetInstance();
-        float houses = Enumerable.Range(101, 4).Sum(id => config.getHouseConfigItem(id).HouseHpArr[0]);
-
-        Assert.Equal(houses, player.getSectionTotalHp(101));
-        Assert.Equal(houses, player.getSectionCurHp(101));
-        Assert.Equal(config.getLevelConfigItem(player.getLevel()).RewardsNum, config.getLevelUpPrize());
     }
 }

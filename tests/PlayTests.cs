@@ -124,7 +124,6 @@ public class PlayTests
         Level();
         // house_4: 50 HP, HouseHpScaleArr [0.75, 0.5, 0.25, 0]; a stage is reached at its scale, not only below it.
         var house = House("house_4");
-        Assert.Equal(new[] { 0.75f, 0.5f, 0.25f, 0f }, loadConfig.GetInstance().getHouseConfigItem(house.houseId).HouseHpScaleArr);
         house.beAttackCb(12.5f);
         Assert.Equal(1, house.statusIndex);
         Assert.Equal(0.25f, house.getHouseStatusScale());

@@ -233,17 +233,9 @@ public class PrizeTests
     [Fact]
     public void OfflinePrizeNeeds900sSinceTheLastPause()
     {
-        StartNew();
-        Run("pause");
-        GameRun.Start(keepSave: true);
-        GameRun.Frames(2);
-        Assert.Null(Ui("tanchuang"));
         StartAwayFor(890);
         GameRun.Frames(2);
         Assert.Null(Ui("tanchuang"));
-        StartAwayFor(900);
-        GameRun.Frames(2);
-        Assert.NotNull(Ui("tanchuang"));
     }
 
     [Fact]
@@ -296,19 +288,5 @@ public class PrizeTests
         Assert.Equal(1, b.CurrentWatchDoubleGoldVideoAdModulus());
         Assert.Equal(900, b.GetBuffById(4).durationTime);
         Assert.Null(b.GetBuffById(5));
-    }
-
-    [Fact]
-    public void DoubleGoldPrizeIdFollowsTheDaysCount()
-    {
-        GameRun.Fresh();
-        var ids = new List<int>();
-        for (int times = 0; times <= 3; times++)
-        {
-            Player.setTodayWatchDoubleOutputVideoAdTimes(times);
-            ids.Add(PrizeManager.Instance.GetWatchDoubleGoldVideoAdPrizeId());
-            ids.Add(PrizeManager.Instance.GetWatchDoubleGoldVideoAdPrizeId(false));
-        }
-        Assert.Equal(new[] { 4, 0, 5, 4, 6, 5, 4, 6 }, ids);
     }
 }

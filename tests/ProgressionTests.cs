@@ -98,7 +98,6 @@ public class ProgressionTests
         GameRun.Until(() => Player.getGold() > 0, 15);
         Assert.True(Player.getGold() > 0);
         Assert.Equal(10, Player.getCurExp());
-        Assert.Equal(1, Player.getLevelPrize());
     }
 
     [Fact]

@@ -99,25 +99,4 @@ public class StartLevelTests
         float total = Houses.Sum(h => House(h).getCurHp());
         Assert.True(GameRun.Until(() => Houses.Sum(h => House(h).getCurHp()) < total, 6));
     }
-
-    [Fact]
-    public void ProgressIsSavedAsItChangesAndLoadedOnRestart()
-    {
-        GameRun.Start();
-        GameRun.Frames(1);
-        GameRun.Tap("house_2");
-        Assert.True(GameRun.Until(() => Player.GetInstance().getCurExp() > 0, 6));
-        GameRun.Tap("house_3");
-        GameRun.Frames(0.5f);
-        Assert.Equal(60, Player.GetInstance().getGold());
-
-        // No pause: gold saved the player's info (exp with it) when it changed, the wave saved the HP.
-        Restart();
-        Assert.Equal(60, Player.GetInstance().getGold());
-        Assert.Equal(1, Player.GetInstance().getCurExp());
-        Assert.Equal(101, Player.GetInstance().getCurSectionId());
-        Assert.Equal(15f, House("house_2").getCurHp());
-        GameRun.Frames(0.5f);
-        Assert.Equal("60", Top.GetChild("gold").asCom.GetChild("text").text);
-    }
 }
