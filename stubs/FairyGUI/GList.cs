@@ -37,6 +37,7 @@ namespace FairyGUI
             }
         }
 
+        // Every item is built and rendered here, so a virtual list is a plain one.
         public void SetVirtual() { }
 
         public void RefreshVirtualList()

@@ -1,5 +1,6 @@
 // Stand-in for FairyGUI's GRoot, Stage, UIContentScaler and UIPanel: the 720x1280 root everything
 // visible hangs under, and the scene component that shows a package component on it.
+using System.Linq;
 using UnityEngine;
 
 namespace FairyGUI
@@ -40,16 +41,8 @@ namespace FairyGUI
         private static Stage _inst;
 
         public static Stage inst { get { return _inst ?? (_inst = new Stage()); } }
-        // A tap lands on the UI while a modal window is shown, its modal layer covering the screen.
-        public static bool isTouchOnUI
-        {
-            get
-            {
-                for (int i = 0; i < GRoot.inst.numChildren; i++)
-                    if (GRoot.inst.GetChildAt(i) is Window win && win.modal && win.visible) return true;
-                return false;
-            }
-        }
+        // A tap lands on the UI while a modal window covers the stage.
+        public static bool isTouchOnUI { get { return GRoot.inst.GetChildren().OfType<Window>().Any(w => w.coversStage); } }
         public float z { get; set; }
 
         internal static void Reset() { _inst = null; }

@@ -81,7 +81,7 @@ namespace FairyGUI
             {
                 var top = root.GetChildAt(i);
                 target = Find(top, names);
-                if (top is Window w && w.modal && w.visible) break;
+                if (top is Window w && w.coversStage) break;
             }
             if (target == null) return false;
             var chain = new List<GObject>();

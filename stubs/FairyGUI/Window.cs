@@ -10,6 +10,8 @@ namespace FairyGUI
 
         public bool modal { get; set; }
         public bool isShowing { get { return parent != null; } }
+        // Shown modal, its modal layer covers the stage: what lies under it takes no touch.
+        internal bool coversStage { get { return modal && visible; } }
 
         public Window()
         {
