@@ -13,10 +13,12 @@ public class AudioManager : MonoBehaviour {
         get {
             if (instance == null) {
                 // Reuses a manager already in the scene and only creates a new GameObject if none
-                // exists.
+                // exists, with the music source Awake needs.
                 instance = FindObjectOfType(typeof(AudioManager)) as AudioManager;
                 if (instance == null) {
-                    instance = new GameObject("AudioManager").AddComponent<AudioManager>();
+                    GameObject audioObject = new GameObject("AudioManager");
+                    audioObject.AddComponent<AudioSource>();
+                    instance = audioObject.AddComponent<AudioManager>();
                 }
             }
             return instance;

@@ -40,9 +40,13 @@ internal class BatchDropController
                 GRoot.inst.PlayOneShotSound((UIPackage.GetItemAsset("sound", "jinbi") as NAudioClip).nativeClip);
                 break;
             case DropPrizeType.DIAMOND:
-                // One icon per whole diamond, capped at 100. A prize below 1 gives zero icons.
+                // One icon per whole diamond, at least 1 and capped at 100.
                 iconCount = (int) prize;
                     
+                if (iconCount < 1)
+                {
+                    iconCount = 1;
+                }
                 if (iconCount > 100)
                 {
                     iconCount = 100;

@@ -71,6 +71,7 @@ public class BuffManager
                 // The interface is told only if a disaster entry was actually present.
                 var refresh = _currentBuffs[BuffType.SuperDisaster].Count > 0;
                 _currentBuffs.Remove(BuffType.SuperDisaster);
+                PlayerPrefs.SetString("current_buffs", JsonConvert.SerializeObject(_currentBuffs));
                 if (refresh)
                 {
                     NotificationManager.Instance.PostNotification(Notification.REFRESH_BUFF);

@@ -65,8 +65,11 @@ public class DropSettleEffectController
             }
             
             // This kills the count-up tweens targeted at this controller, so their completion
-            // callbacks never run for the remaining icons.
+            // callbacks never run for the remaining icons; their batches are dropped with them.
             GTween.Kill(this);
+            this.batchDropData.Clear();
+            this.dropData.Clear();
+            dropCount.Clear();
             
             this.Enable(false);
         });
@@ -254,7 +257,7 @@ public class DropSettleEffectController
         // shows whichever tween updated last.
         GTween.To((float) this.dropData[item.batchId].startValue,
                 (float) (this.dropData[item.batchId].startValue + this.dropData[item.batchId].singleCount), this._type == DropPrizeType.GOLD ? 1.6f : 0.2f)
-            .SetEase(EaseType.Linear).OnUpdate(tweener => { this._text.text = StringFormat.FormatMoney(tweener.value.d); }).SetTarget(this)
+            .SetEase(EaseType.Linear).OnUpdate(tweener => { this._text.text = StringFormat.FormatMoney(tweener.value.x); }).SetTarget(this)
             .OnComplete(cb =>
             {
                 var prizeItem = (BatchDropPrize)cb.userData;

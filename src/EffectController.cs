@@ -20,8 +20,9 @@ internal class EffectController
     
     public static void TweenComponentShow(GObject component, bool isLeft = true, bool isShow = false, System.Action onComplete = null)
     {
-        // Showing an already visible component does nothing, so it never jumps back off screen.
-        if (component.visible && isShow) return;
+        // Showing an already visible component does nothing, so it never jumps back off screen;
+        // one still sliding out counts as hidden.
+        if (component.visible && isShow && !GTween.IsTweening(component, TweenPropType.X)) return;
 
         float endX;
         if (isShow)

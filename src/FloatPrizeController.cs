@@ -127,7 +127,7 @@ internal class FloatPrizeController
             .SetTarget(floatTarget)
             .OnUpdate((GTweener tweener) =>
             {
-                floatTarget.pivotY = (float)tweener.value.d;
+                floatTarget.pivotY = tweener.value.x;
             })
             .OnComplete(() =>
             {

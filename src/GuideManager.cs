@@ -395,7 +395,7 @@ public class GuideManager
         ActivateGuide(id, Scripts.Utils.Util.TransformPositionWorldToUI(worldPosition));
     }
 
-    public void CompleteGuide(int id)
+    public void CompleteGuide(int id, bool manualActivate = false)
     {
         Debug.Log("CompleteGuide => id:"+id);
         foreach (GuideItem item in guideList)
@@ -423,7 +423,7 @@ public class GuideManager
                 sdkManager.Instance.reportCustomGameEvent((object)YYEventId.Guide, new object[] { item.id });
                 // Progress is saved before refreshGuide picks the next guide.
                 save();
-                refreshGuide();
+                refreshGuide(manualActivate);
                 break;
             }
         }
@@ -752,7 +752,7 @@ public class GuideManager
         guideMask.visible = guideLayer.visible && textController.selectedIndex != 0;
 
         Debug.Log("complete current guide => id:" + currentGuide.id);
-        CompleteGuide(currentGuide.id);
+        CompleteGuide(currentGuide.id, manualActivate);
     }
 
     bool isProperty1CanUpgrade()

@@ -123,7 +123,7 @@ public class MainUIView : MonoBehaviour
             startGame();
             // Fires once after 30 s to report the online event; only on launches that skip the
             // opening animation.
-            Timers.inst.Add(30, 0, delegate (object o)
+            Timers.inst.Add(30, 1, delegate (object o)
             {
                 Debug.Log("report online data");
                 sdkManager.Instance.reportCustomGameEvent(YYEventId.Online);
@@ -877,9 +877,8 @@ public class MainUIView : MonoBehaviour
 
         Debug.LogFormat("startTimer => offsetTime:{0} isTurnCardShow:{1}", offsetTime, isTurnCardShow);
 
-        // Waits out the rest of the saved phase before starting a new cycle; note it waits the
-        // elapsed seconds, not the remainder.
-        Timer.Register(offsetTime, new Action(() =>
+        // Waits out the rest of the saved phase before starting a new cycle.
+        Timer.Register(offsetTime == 0 ? 0 : (isTurnCardShow ? TURN_CARD_SHOW_INTERVAL_TIME : TURN_CARD_HIDE_INTERVAL_TIME) - offsetTime, new Action(() =>
         {
             startTimerTurnCard(isTurnCardShow);
         }));

@@ -185,7 +185,7 @@ public class PlayerAchievement
 
         // For the absolute cases a single call can jump past the target, e.g. gold 5000 against a
         // target of 3000 completes at once.
-        if (currentAchievement.currentConditionValue >= currentAchievement.conditionValue)
+        if (currentAchievement.currentConditionValue >= currentAchievement.conditionValue && !currentAchievement.isComplete)
         {
             this.completeAchievement();
         }

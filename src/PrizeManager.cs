@@ -268,10 +268,10 @@ public class PrizeManager
                     _floatPrizeController.StartPlay(PrizeType.FloatGold);
                 float delay = offsetTime >= 900 ? 0 : (900 - offsetTime);
                 Debug.Log($"start countdown float gold prize after -> {delay}");
-                if (offsetTime <= 900)
-                    _floatPrizeController.StartPlay(PrizeType.FloatGold);
                 Timer.Register(delay, () =>
                 {
+                    if (offsetTime <= 900)
+                        _floatPrizeController.StartPlay(PrizeType.FloatGold);
                     Debug.Log($"start countdown float gold prize");
                     Timer.Register(900, () =>
                     {
@@ -283,13 +283,14 @@ public class PrizeManager
             }, null, false, true);
         }, null, false, true);
 
-        // Polls every second. The reset fires only if a tick lands on exactly 00:00:00, so a frame
-        // stall across that second can skip it.
+        // Polls every second. The reset fires on the first tick of a new day.
+        DateTime lastDay = DateTime.Now.Date;
         Timer.Register(1, () =>
         {
             DateTime dateTime = DateTime.Now;
-            if (dateTime.Hour == 0 && dateTime.Minute == 0 && dateTime.Second == 0)
+            if (dateTime.Date != lastDay)
             {
+                lastDay = dateTime.Date;
                 //重置今日
                 Player.GetInstance().DailyReset();
                 NotificationManager.Instance.PostNotification(Notification.DAILY_RESET);

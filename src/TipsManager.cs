@@ -84,9 +84,6 @@ public class TipsManager
 			if (kv.Value.CustomTag == tag)
 			{
 				ShowRedPoint(kv.Key,kv.Value.Validator());	
-				// Only the first container with a matching tag is refreshed, because of this
-				// break.
-				break;	
 			}
 		}
 		

@@ -244,6 +244,11 @@ public class EventTests
         GameRun.Run("click button_s2");
         GameRun.Frames(0.5f);
         Assert.Equal("bgm02", music.clip.name);
+
+        // With no manager in the scene, Instance makes one that plays.
+        GameRun.Fresh();
+        AudioManager.Instance.PlayBGaudio("bgm01");
+        Assert.Equal("bgm01", AudioManager.Instance.bgAudioSource.clip.name);
     }
 
     [Fact]
@@ -278,6 +283,9 @@ public class EventTests
             GameRun.Frames(0.5f);
             GameRun.Run("click buttonCenter");
             GameRun.Run("pause");
+            // A later launch reports being online once, 30 s in.
+            GameRun.Start(keepSave: true);
+            GameRun.Frames(65);
         }
         finally { Console.SetOut(console); }
         var jni = log.ToString().Split('\n').Where(l => l.StartsWith("JNI com.mirilia.crazygod.util.JNI.")).Select(l => l.Substring(34)).ToList();
@@ -287,5 +295,6 @@ public class EventTests
         Assert.Contains("showVideoAd(double_gold)", jni);
         Assert.Contains(jni, l => l.StartsWith("httpPostData(") && l.Contains("\"reportId\":\"06-01-"));
         Assert.Contains(jni, l => l.StartsWith("gameEvent(gold_count, "));
+        Assert.Single(jni, l => l.StartsWith("httpPostData(") && l.Contains("\"reportId\":\"02\""));
     }
 }

@@ -260,6 +260,9 @@ public class PrizeTests
         Run("click buttonRight");
         GameRun.Frames(0.5f);
         Run("click jianglitanchuang");
+        // The coins land and the gold label counts up to the new total.
+        GameRun.Frames(1.2f);
+        Assert.InRange(double.Parse(Text("frame_top/gold/text")), gold, gold + prize);
         GameRun.Frames(3);
         Assert.True(Player.getGold() >= gold + prize);
     }

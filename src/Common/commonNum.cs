@@ -393,9 +393,9 @@ namespace Common
             // Ratio of GRoot size to a 720 x 1560 design size; a GRoot 1080 wide gives 1.5.
             float height = screenHeight / 1560;
 
-            // Camera pixels are flipped against GRoot height, then scaled by both ratios.
+            // Camera pixels are flipped against the screen's pixel height, then scaled by both ratios.
             targetPos = Camera.main.WorldToScreenPoint(targetPos);
-            targetPos.y = FairyGUI.GRoot.inst.height - targetPos.y;
+            targetPos.y = Screen.height - targetPos.y;
             targetPos.x *= width;
             targetPos.y *= height;
             return targetPos;

@@ -14,7 +14,6 @@ namespace FairyGUI
     public class TweenValue
     {
         public float x, y;
-        public double d;
         public Vector2 vec2 { get { return new Vector2(x, y); } }
     }
 
@@ -36,6 +35,11 @@ namespace FairyGUI
             foreach (var t in StageRuntime.tweeners.ToArray())
                 if (t.target != null && t.target == target) t.Kill();
         }
+
+        public static bool IsTweening(object target, TweenPropType propType)
+        {
+            return StageRuntime.tweeners.Exists(t => t.target == target && t._propType == propType);
+        }
     }
 
     public class GTweener
@@ -44,7 +48,7 @@ namespace FairyGUI
         private readonly float _duration;
         private float _delay, _elapsed;
         private EaseType _ease = EaseType.QuadOut;
-        private TweenPropType _propType;
+        internal TweenPropType _propType;
         private GTweenCallback _onComplete;
         private GTweenCallback1 _onComplete1, _onUpdate;
 
@@ -59,7 +63,6 @@ namespace FairyGUI
             _duration = duration;
             value.x = start.x;
             value.y = start.y;
-            value.d = start.x;
             StageRuntime.tweeners.Add(this);
         }
 
@@ -90,7 +93,6 @@ namespace FairyGUI
             float r = done ? 1 : Ease(_ease, t / _duration);
             value.x = _start.x + (_end.x - _start.x) * r;
             value.y = _start.y + (_end.y - _start.y) * r;
-            value.d = value.x;
             if (g != null) Apply(g);
             if (_onUpdate != null) StageRuntime.Guard(() => _onUpdate(this));
             if (!done || !StageRuntime.tweeners.Contains(this)) return;
@@ -109,7 +111,7 @@ namespace FairyGUI
                 case TweenPropType.Scale: g.scale = value.vec2; break;
                 case TweenPropType.Rotation: g.rotation = value.x; break;
                 case TweenPropType.Alpha: g.alpha = value.x; break;
-                case TweenPropType.Progress: ((GProgressBar)g).value = value.d; break;
+                case TweenPropType.Progress: ((GProgressBar)g).value = value.x; break;
             }
         }
 
