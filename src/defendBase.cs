@@ -20,12 +20,13 @@ public class defendBase : beattackBaseController {
 		return denfendCurHP;
 	}
 	public void beAttackCb(float harmNum) {
+		// A broken shield waiting for the hero to destroy it takes no more hits.
+		if (denfendCurHP <= 0f) return;
 		// Damage is forced to 1 whatever the caller passes, so each qualifying hit removes exactly
 		// one sixth of the shield.
 		harmNum = 1f;
 		denfendCurHP -= harmNum;
-		// Once HP reaches zero the hero destroys this shield; further triggers before destruction
-		// keep calling addBreakDefend.
+		// Once HP reaches zero the hero destroys this shield.
 		if (denfendCurHP <= 0f) {
 			heroObj.addBreakDefend();
 		} else {

@@ -110,9 +110,8 @@ public class houseMoveController : houseBaseController
             this.transform.Rotate(new Vector3(0, 0, 90 * this.nextPoint.GetComponent<lineController>().getLineDirect()), Space.World);
             this.lastDirect = (this.linePosArr[lineIndex] - this.transform.position).normalized;
         }
-        // Translate works in local space, so the world direction is applied after the rotation
-        // above.
-        this.transform.Translate(this.lastDirect * speed * Time.deltaTime);
+        // lastDirect is a world direction, so it is applied in world space whatever the rotation.
+        this.transform.Translate(this.lastDirect * speed * Time.deltaTime, Space.World);
     }
 
     // 处理对象的状态

@@ -967,7 +967,7 @@ public class mainController : MonoBehaviour
         if (disasterStatus &&
             goldHouse != null && goldHouse.GetComponent<houseBaseController>().getHouseStatusScale() < 1)
         {
-            goldHouse.autoAttackCb((harmNum / houseCount));
+            goldHouse.autoAttackCb((harmNum / Mathf.Max(houseCount, 1)));
         }
         saveChapterHouseStatus();
     }
@@ -1126,7 +1126,7 @@ public class mainController : MonoBehaviour
     public void changeScene()
     {
         // Only 101, 201, 301 and 401 cycle. Any other ID is left unchanged, and the level is reset
-        // to the same section.
+        // to the same section. The player moves to the section first, since resetDate reads it.
         if (sectionId == 101)
         {
             sectionId = 201;
@@ -1143,6 +1143,7 @@ public class mainController : MonoBehaviour
         {
             sectionId = 101;
         }
+        Player.GetInstance().changeSection(sectionId);
         resetScene();
     }
 

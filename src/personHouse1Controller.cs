@@ -193,7 +193,7 @@ public class personHouse1Controller : MonoBehaviour {
             transform.position.x >= rectX[1] ||
             transform.position.z <= rectZ[0] ||
             transform.position.z >= rectZ[1]) {
-            int sign = Random.Range(1, 2) == 1 ? 1 : -1;
+            int sign = Random.Range(0, 2) == 1 ? 1 : -1;
             ranY = sign * Random.Range(150, 180);
         } else {
             ranY = Random.Range(-180.0f, 180.0f);

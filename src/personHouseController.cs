@@ -374,14 +374,13 @@ public class personHouseController : MonoBehaviour
         //未完成动画
         animOver = false;
         //动画
-        mustTimes = 0.2f;
+        mustTimes = 0.5f;
         //激活雷击动画
         strikeAnim.SetActive(true);
         //隐藏人物
         hidePersonCb();
-        // Same delay as the full strike, but mustTimes is only 0.2s. Another animation can
-        // therefore take over during the last 0.3s, and resetPersonCb will still fire and call
-        // checkCurStatus on whatever state is current by then.
+        // As in the full strike, mustTimes expires together with this Invoke, so no other
+        // animation takes over before resetPersonCb.
         Invoke("resetPersonCb", 0.5f);
         //打印震惊
         Debug.Log("动画雷击");

@@ -882,17 +882,17 @@ public class Player
     //升级章节中某个等级
     public bool upPropertyLevel(int chapterId, int propertyId)
     {
-        // The cost is taken before the chapter object confirms the upgrade, so a refused upgrade
-        // keeps the gold spent.
-        if (getGold() < getParameterComsume(propertyId))
+        // The cost is read before the level rises and taken only once the chapter object confirms
+        // the upgrade, so a refused upgrade keeps the gold.
+        int consume = getParameterComsume(propertyId);
+        if (getGold() < consume)
         {
             return false;
         }
 
-        updateGold(-getParameterComsume(propertyId));
-
         if (chapterObj.upPropertyLevel(chapterId, propertyId))
         {
+            updateGold(-consume);
             updateParameterCb();
             savePlayerChapter();
             NotificationCenter.NotificationManager.Instance.PostNotification(NotificationCenter.Notification.UPGRADE_PROPERTY_LEVEL, NotificationCenter.Notification.Create(propertyId));

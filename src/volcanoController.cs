@@ -84,7 +84,6 @@ public class volcanoController : attackBaseController
                 tempHeight += heightNum;
             }
             float randHeight = Random.Range(0, heightNum);
-            tempWidth += widthNum;
             // An empty stonePrefabArr makes Random.Range return 0, and the indexing then throws.
             int rand = Random.Range(0, stonePrefabArr.Count);
 
@@ -92,6 +91,7 @@ public class volcanoController : attackBaseController
 
             disasterPrefab.transform.SetParent(transform);
             disasterPrefab.transform.position = new Vector3(rectX[1] + tempHeight + randHeight, downPoint.y + 1, rectZ[1] + tempWidth + randWidth);
+            tempWidth += widthNum;
             stoneArr.Add(disasterPrefab);
         }
 

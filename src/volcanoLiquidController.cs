@@ -27,9 +27,8 @@ public class volcanoLiquidController : attackBaseController
     {
         if(Time.time>attackTime+ Common.commonNum.volcanoLiquidAttackTime)
         {
-            // The next hit is at least two periods away, because attackTime is set a period ahead
-            // and then the check adds another period.
-            attackTime = Time.time + Common.commonNum.volcanoLiquidAttackTime;
+            // The check adds the period, so the next hit comes one period after this one.
+            attackTime = Time.time;
             houseArrObj.harmSelectHouse();
         }
 

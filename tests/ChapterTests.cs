@@ -46,8 +46,7 @@ public class ChapterTests
         StartIn(section);
         var houses = Houses(section / 100);
         float hp = houses.Sum(h => h.getCurHp());
-        GameRun.Frames(10);
-        Assert.True(houses.Sum(h => h.getCurHp()) < hp);
+        Assert.True(GameRun.Until(() => houses.Sum(h => h.getCurHp()) < hp, 10));
         Assert.True(Player.GetInstance().getGold() > 0);
 
         var target = houses.First(h => h.getHouseStatusScale() < 1);
