@@ -93,6 +93,7 @@ public class ByteDanceSdk : debugSdk
         Debug.LogFormat("reportGameEvent => data:{0}", Scripts.Utils.Debug.ParseJson(data));
 
         androidNew.CallStatic("httpPostData", "https://manage.reporting.example/report", Scripts.Utils.Debug.ParseJson(data));
+        androidNew.Dispose();
     }
 
     public override void reportGameEvent(string eventName, Dictionary<string, object> eventParam)
@@ -103,6 +104,7 @@ public class ByteDanceSdk : debugSdk
         }
         var event1 = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
         event1.CallStatic("gameEvent",eventName,Scripts.Utils.Debug.ParseJson(eventParam));
+        event1.Dispose();
     }
 
     public override void preLoadVideoAd()

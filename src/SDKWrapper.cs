@@ -92,6 +92,7 @@ public class SDKWrapper : MonoBehaviour
         Debug.Log("ReportPlayerData => data:" + playerData);
 
         jniJavaClass.CallStatic("reportPlayerInfo", Debug.ParseJson(playerData));
+        jniJavaClass.Dispose();
     }
 
     public void LoadRewardVideoAd()
@@ -104,6 +105,7 @@ public class SDKWrapper : MonoBehaviour
         var jniJavaClass = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
         
         jniJavaClass.CallStatic("preLoadVideoAd", "point");
+        jniJavaClass.Dispose();
     }
 
     public void ShowRewardVideoAd(string adPoint, Action onSucceed)
@@ -121,5 +123,6 @@ public class SDKWrapper : MonoBehaviour
         var jniJavaClass = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
             
         jniJavaClass.CallStatic("showVideoAd", adPoint);
+        jniJavaClass.Dispose();
     }
 }

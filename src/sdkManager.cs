@@ -23,11 +23,11 @@ public class sdkManager
 
 	public void initSdk()
 	{
-		// With openFacebook set, no SDK is assigned and _sdk.initSdk() right after this would
-		// throw.
+		// With openFacebook set, the default SDK stands in, as no Facebook SDK is part of the game.
 		if (Common.commonNum.openFacebook)
 		{
 			Debug.Log("FacebookSdk");
+			_sdk = new debugSdk();
 		}
 		else if (Common.commonNum.useByteDanceSdk)
 		{

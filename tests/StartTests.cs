@@ -26,6 +26,19 @@ public class StartTests
     }
 
     [Fact]
+    public void WithTheFacebookFlagTheDefaultSdkPaysAdsAtOnce()
+    {
+        GameRun.Fresh();
+        Common.commonNum.openFacebook = true;
+        Host.Scenes.BuildLoading();
+        GameRun.Frames(4);
+        Host.Commands.Run("click button_shuangbeijinbi");
+        GameRun.Frames(0.5f);
+        Host.Commands.Run("click buttonCenter");
+        Assert.Equal(1, Player.GetInstance().getTodayWatchDoubleOutputVideoAdTimes());
+    }
+
+    [Fact]
     public void CollideButtonsPushTheirCubes()
     {
         GameRun.Fresh();
