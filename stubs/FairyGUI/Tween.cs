@@ -36,6 +36,7 @@ namespace FairyGUI
                 if (t.target != null && t.target == target) t.Kill();
         }
 
+        // Whether one of the target's running tweens writes that property.
         public static bool IsTweening(object target, TweenPropType propType)
         {
             return StageRuntime.tweeners.Exists(t => t.target == target && t._propType == propType);
