@@ -96,7 +96,7 @@ public class BaseAlertBox : BaseAnimationWindow
 
 	protected virtual void OnClickButtonHandler(EventContext context)
 	{
-		this.sender = context.sender as EventDispatcher;
+		this.sender = context.sender;
 		handleCallback();
 	}
 

@@ -50,7 +50,7 @@ public class DisasterAlertBox : BaseAnimationWindow
     public GameObject addDisasterShow(string disasterRes)
     {
         Debug.Log("DisasterAlertBox => disaster:" + disasterRes);
-        GameObject DisasterObj = PoolManager.GetInstance().getPoolObject(disasterRes as string);
+        GameObject DisasterObj = PoolManager.GetInstance().getPoolObject(disasterRes);
         DisasterObj.transform.localPosition = new Vector3(0.0f, -1.0f, 5f);
         DisasterObj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
         DisasterObj.transform.localRotation = Quaternion.Euler(0, 120, 0);

@@ -310,7 +310,7 @@ public class MainUIView : MonoBehaviour
         int sectionId = Player.GetInstance().getCurSectionId();
         // Remaining HP over total HP, clamped to 1 and inverted so the bar shows damage done: 300
         // of 1000 HP left gives 70.
-        float progress = (float)Player.GetInstance().getSectionCurHp(sectionId) / Player.GetInstance().getSectionTotalHp(sectionId);
+        float progress = Player.GetInstance().getSectionCurHp(sectionId) / Player.GetInstance().getSectionTotalHp(sectionId);
         Debug.LogFormat("SectionItem => section:{0} isDestroyed:{1} progress:{2}", sectionId, Player.GetInstance().isCurrentChapterDestroyed(), progress);
         if (progress > 1)
         {

@@ -49,7 +49,7 @@ internal class SectionItem : GComponent
         int sectionId = Player.GetInstance().getChapterCurSectionId(item.ChapterId);
         // Remaining over total HP, clamped to 1 and then inverted, so the bar shows damage done.
         // Example: 30/120 gives 0.25, so the bar shows 75.
-        float progress = (float)Player.GetInstance().getSectionCurHp(sectionId) / Player.GetInstance().getSectionTotalHp(sectionId);
+        float progress = Player.GetInstance().getSectionCurHp(sectionId) / Player.GetInstance().getSectionTotalHp(sectionId);
         UnityEngine.Debug.LogFormat("SectionItem => section:{0} isDestroyed:{1} progress:{2}", sectionId, Player.GetInstance().isCurrentChapterDestroyed(), progress);
         if (progress > 1)
         {
