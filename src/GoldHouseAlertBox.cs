@@ -14,7 +14,7 @@ public class GoldHouseAlertBox : BaseAnimationWindow
 		base.OnInit();
 		// Clicking opens the prize popup with this amount, then closes this one.
 		contentPane.GetChild("buttonCenter").onClick.Add(() => {
-			new PrizeAlert(0, _prize).Show();
+			new PrizeAlert(PrizeAlert.PrizeType.GOLD, _prize).Show();
 			Hide();
 		});
         // Loaders are registered so they show the current chapter's coin icon.

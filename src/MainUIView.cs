@@ -208,26 +208,26 @@ public class MainUIView : MonoBehaviour
                     int disasterLevel = Player.GetInstance().getParameterLevel((int)PropertyItem.Epplus);
                     // The bar is shown only below the activation cap of 15; at level 14 it is
                     // hidden once the fill animation ends.
-                    _propertyItem[3].GetChild("progress").visible = disasterLevel < DISASTER_ACTIVATE_MAX_LEVEL;
+                    _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible = disasterLevel < DISASTER_ACTIVATE_MAX_LEVEL;
                     float p2 = loadConfig.GetInstance().getCurLevelDisasterProgress(disasterId, disasterLevel);
                     Debug.LogFormat("disasterId:{0} disasterLevel:{1} progress:{2}", disasterId, disasterLevel, p2);
-                    if (_propertyItem[3].GetChild("progress").visible)
+                    if (_propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible)
                     {
-                        _propertyItem[3].GetChild("progress").asProgress.TweenValue(p2 * 100f, 0.8f);
+                        _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").asProgress.TweenValue(p2 * 100f, 0.8f);
                     }
 
                     // A progress of exactly 1 means this upgrade completes a stage, so the bar is
                     // reset to 0 after the 0.8 s tween finishes.
-                    if (p2 == 1 && _propertyItem[3].GetChild("progress").visible)
+                    if (p2 == 1 && _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible)
                     {
                         Timer.Register(0.8f, () =>
                         {
-                            _propertyItem[3].GetChild("progress").asProgress.value = 0;
+                            _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").asProgress.value = 0;
                             // Reaching the last level before the cap hides the bar for good,
                             // matching the check in updateDisasterProgress.
                             if (disasterLevel == DISASTER_ACTIVATE_MAX_LEVEL-1)
                             {
-                                _propertyItem[3].GetChild("progress").visible = false;
+                                _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible = false;
                             }
                         });
                     }
@@ -700,8 +700,8 @@ public class MainUIView : MonoBehaviour
         float progress = loadConfig.GetInstance().getCurLevelDisasterProgress(Player.GetInstance().GetCurrentDisasterId(), disasterLevel);
         // Hidden from level 14 on; a full progress of 1 displays as 0 because the next stage
         // starts empty.
-        _propertyItem[3].GetChild("progress").visible = disasterLevel < (DISASTER_ACTIVATE_MAX_LEVEL-1);
-        _propertyItem[3].GetChild("progress").asProgress.value = progress >= 1 ? 0 : progress * 100;
+        _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible = disasterLevel < (DISASTER_ACTIVATE_MAX_LEVEL-1);
+        _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").asProgress.value = progress >= 1 ? 0 : progress * 100;
     }
 
     /// <summary>
@@ -1166,9 +1166,9 @@ public class MainUIView : MonoBehaviour
 
         updateDisasterProgress();
 
-        PrizeManager.Instance.RegisterChapterCoinLoader(_propertyItem[1].asCom.GetChild("icon").asLoader);
+        PrizeManager.Instance.RegisterChapterCoinLoader(_propertyItem[(int)PropertyItem.Gold].asCom.GetChild("icon").asLoader);
 
-        GuideManager.Instance.AttachGuideIndicator(GuideType.UpgradeProperty, _propertyItem[1]);
+        GuideManager.Instance.AttachGuideIndicator(GuideType.UpgradeProperty, _propertyItem[(int)PropertyItem.Gold]);
 
         GGroup groupBuff = _iconLayer.GetChild("buff_group").asGroup;
         groupBuff.lineGap = -20;
@@ -1500,7 +1500,7 @@ public class MainUIView : MonoBehaviour
         PrizeConfigItem prizeConfig = loadConfig.GetInstance().GetPrizeConfigItem((int)notification.Body);
 
         // Prize 8 with no buff shows the gold gift icon; every other prize shows its buff's icon.
-        if (prizeConfig.BuffId == 0&&prizeConfig.PrizeId==8)
+        if (prizeConfig.BuffId == 0&&prizeConfig.PrizeId==(int)PrizeType.GiveGold)
         {
             _buttonPrize.GetChild("icon").asLoader.icon = FairyGUI.UIPackage.GetItemURL("common", "jinbizengsong");
         }

@@ -14,7 +14,7 @@ public class PassChapterAlertBox : BaseAnimationWindow
 		base.OnInit();
 		// Clicking hands the prize to a PrizeAlert, then closes this box.
 		contentPane.GetChild("buttonCenter").onClick.Add(() => {
-			new PrizeAlert(0, _prize).Show();
+			new PrizeAlert(PrizeAlert.PrizeType.GOLD, _prize).Show();
 			Hide();
 		});
 	    // Loaders are registered so they show the current chapter's coin icon.

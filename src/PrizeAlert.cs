@@ -44,7 +44,7 @@ public class PrizeAlert : BaseAnimationWindow
         PrizeManager.Instance.RegisterTransitionChapterCoinLoader(
             contentPane.GetChild("coin_big").asCom.GetChild("icon").asLoader);
 
-        if (_type == 0 || _type == 1)
+        if (_type == PrizeType.GOLD || _type == PrizeType.DIAMOND)
         {
             var text = contentPane.GetChild("text").asTextField;
             // A zero prize hides the amount rather than showing "0".
@@ -75,7 +75,7 @@ public class PrizeAlert : BaseAnimationWindow
             Notification.Create(true));
         NotificationManager.Instance.PostNotification(
             Notification.SHOW_PRIZE_ALERT, 
-            Notification.Create(new BasePrizeItem((DropPrizeType) (_type == 0 ? 1 : 2), _prize)));
+            Notification.Create(new BasePrizeItem(_type == PrizeType.GOLD ? DropPrizeType.GOLD : DropPrizeType.DIAMOND, _prize)));
     }
 
     protected override void RemovedFromStage(EventContext context)
@@ -86,11 +86,11 @@ public class PrizeAlert : BaseAnimationWindow
             "prize_alert_showed",
             Notification.Create(false));
         // The coin or diamond drop animation only starts once the splash is gone.
-        if (_type == 0)
+        if (_type == PrizeType.GOLD)
         {
             PrizeDropController.DropPrize(DropPrizeType.GOLD, _prize);
         }
-        else if (_type == 1)
+        else if (_type == PrizeType.DIAMOND)
         {
             PrizeDropController.DropPrize(DropPrizeType.DIAMOND, _prize);
         }

@@ -69,7 +69,7 @@ public class PrizeAlertBox : BaseAlertBox
         if (_prizeConfig.PrizeGold > 0)
         {
             // Prize 9 pays a precomputed amount instead of section output times PrizeGold.
-            if (_prizeConfig.PrizeId == 9)
+            if (_prizeConfig.PrizeId == (int)PrizeType.FloatGold)
             {
                 floatGoldPrize = Common.commonNum.getCurAmondPrize();
                 content.asCom.GetChild("text").asTextField.text = StringFormat.FormatMoney(floatGoldPrize);
@@ -90,7 +90,7 @@ public class PrizeAlertBox : BaseAlertBox
             content.asCom.GetChild("text").asTextField.text = StringFormat.FormatMoney(_prizeConfig.PrizeDiamond);
         }
 
-        if (_prizeConfig.PrizeId == 13)
+        if (_prizeConfig.PrizeId == (int)PrizeType.Offline)
         {
             offlinePrize = Common.commonNum.getCurAmondPrize();
             content.asCom.GetChild("text").asTextField.text = StringFormat.FormatMoney(offlinePrize);
@@ -98,7 +98,7 @@ public class PrizeAlertBox : BaseAlertBox
         }
         else
         {
-            if (_prizeConfig.PrizeId == 14)
+            if (_prizeConfig.PrizeId == (int)PrizeType.LevelUp)
             {
                 // Level-up prize is boosted by the buff modulus: a prize of 1000 with modulus 0.5
                 // shows 1500.
@@ -127,7 +127,7 @@ public class PrizeAlertBox : BaseAlertBox
 
                 if (_prizeConfig.PrizeGold > 0)
                 {
-                    if (_prizeConfig.PrizeId == 9)
+                    if (_prizeConfig.PrizeId == (int)PrizeType.FloatGold)
                     {
                         Player.GetInstance().updateGold(floatGoldPrize);
                     }
@@ -142,13 +142,13 @@ public class PrizeAlertBox : BaseAlertBox
                     Player.GetInstance().updateDiamond(_prizeConfig.PrizeDiamond);
                 }
 
-                if (_prizeConfig.PrizeId == 13)
+                if (_prizeConfig.PrizeId == (int)PrizeType.Offline)
                 {
                     Player.GetInstance().updateGold(offlinePrize);
                 }
                 else
                 {
-                    if (_prizeConfig.PrizeId == 14)
+                    if (_prizeConfig.PrizeId == (int)PrizeType.LevelUp)
                     {
                         // Same amount as displayed; the level prize is then consumed and listeners
                         // told to refresh level UI.
@@ -251,7 +251,7 @@ public class PrizeAlertBox : BaseAlertBox
 
         if (_prizeConfig.PrizeGold > 0)
         {
-            if (_prizeConfig.PrizeId == 9)
+            if (_prizeConfig.PrizeId == (int)PrizeType.FloatGold)
             {
                 Player.GetInstance().updateGold(floatGoldPrize * _modulus);
             }
@@ -266,14 +266,14 @@ public class PrizeAlertBox : BaseAlertBox
             Player.GetInstance().updateDiamond(_prizeConfig.PrizeDiamond);
         }
 
-        if (_prizeConfig.PrizeId == 13)
+        if (_prizeConfig.PrizeId == (int)PrizeType.Offline)
         {
             // A multiplier of 2 turns an offline prize of 500 into 1000.
             Player.GetInstance().updateGold(offlinePrize * _modulus);
         }
         else
         {
-            if (_prizeConfig.PrizeId == 14) // 等级提升
+            if (_prizeConfig.PrizeId == (int)PrizeType.LevelUp) // 等级提升
             {
                 var value = loadConfig.GetInstance().getLevelUpPrize() * _modulus * (1 + goldModulus);
                 Player.GetInstance().updateGold(value);

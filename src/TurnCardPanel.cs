@@ -71,7 +71,7 @@ public class TurnCardPanel : BaseAnimationWindow
             var card = _cardList[i];
             card.opened = true;
             card.touchable = false;
-            card.SetPrize(0, _prizeList[i]);
+            card.SetPrize(PrizeAlert.PrizeType.GOLD, _prizeList[i]);
         }
         
         // Timeline: the prizes show for 1 s, then the cards flip down and shuffle 8 times, 0.2 s
