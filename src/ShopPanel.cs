@@ -82,10 +82,10 @@ public class ShopPanel : BaseAnimationWindow
 
         // If the key is missing, the string is empty and the dictionary stays empty, so no buff
         // shows as active.
-        string s = PlayerPrefs.GetString("shop_activate_buff_time");
-        if (!string.IsNullOrEmpty(s))
+        string json = PlayerPrefs.GetString("shop_activate_buff_time");
+        if (!string.IsNullOrEmpty(json))
         {
-            buffActivateCountdown = JsonConvert.DeserializeObject<Dictionary<int, DateTime>>(s);
+            buffActivateCountdown = JsonConvert.DeserializeObject<Dictionary<int, DateTime>>(json);
         }
         if (!PlatformManager.Instance.IsCommonScreen()) 
         {
@@ -99,12 +99,12 @@ public class ShopPanel : BaseAnimationWindow
         goldController = new DropSettleEffectController(contentPane.GetChild("base").asCom.GetChild("gold").asCom, DropPrizeType.GOLD);
         diamondController = new DropSettleEffectController(contentPane.GetChild("base").asCom.GetChild("diamond").asCom, DropPrizeType.DIAMOND);
 
-        GComponent n0 = contentPane.GetChild("content").asCom;
-        GComponent n0_part1 = n0.GetChild("n0").asCom;
-        _title0 = n0_part1.GetChild("base").asCom.GetChild("gold").asTextField;
-        PrizeManager.Instance.RegisterChapterCoinLoader(n0_part1.GetChild("base").asCom.GetChild("icon").asLoader);
+        GComponent content = contentPane.GetChild("content").asCom;
+        GComponent adOffers = content.GetChild("n0").asCom;
+        _title0 = adOffers.GetChild("base").asCom.GetChild("gold").asTextField;
+        PrizeManager.Instance.RegisterChapterCoinLoader(adOffers.GetChild("base").asCom.GetChild("icon").asLoader);
 
-        n0_part1.GetChild("base").asCom.GetChild("button_1").asButton.onClick.Add(()=>{
+        adOffers.GetChild("base").asCom.GetChild("button_1").asButton.onClick.Add(()=>{
             // The reward is granted only inside the ad callback, so a skipped or failed ad pays
             // nothing.
             sdkManager.Instance.showVideoAd("speed_double_shop",()=>{
@@ -113,20 +113,20 @@ public class ShopPanel : BaseAnimationWindow
             });
 
         });
-        n0_part1.GetChild("base").asCom.GetChild("button_2").asButton.onClick.Add(()=>{
+        adOffers.GetChild("base").asCom.GetChild("button_2").asButton.onClick.Add(()=>{
             sdkManager.Instance.showVideoAd("speed_double_shop",()=>{
                 Player.GetInstance().updateDiamond(10);
                 Player.GetInstance().Achievement.Validate(AchievementCondition.GainShopItemCount);
             });
         });
 
-        GComponent n0_part2 = n0.GetChild("n1").asCom;
-        _title1 = n0_part2.GetChild("t1").asTextField;
-        PrizeManager.Instance.RegisterChapterCoinLoader(n0_part2.GetChild("icon_1").asLoader);
-        PrizeManager.Instance.RegisterChapterCoinLoader(n0_part2.GetChild("icon_2").asLoader);
-        PrizeManager.Instance.RegisterChapterCoinLoader(n0_part2.GetChild("icon_3").asLoader);
+        GComponent goldOffers = content.GetChild("n1").asCom;
+        _title1 = goldOffers.GetChild("t1").asTextField;
+        PrizeManager.Instance.RegisterChapterCoinLoader(goldOffers.GetChild("icon_1").asLoader);
+        PrizeManager.Instance.RegisterChapterCoinLoader(goldOffers.GetChild("icon_2").asLoader);
+        PrizeManager.Instance.RegisterChapterCoinLoader(goldOffers.GetChild("icon_3").asLoader);
 
-        n0_part2.GetChild("button_1").asButton.onClick.Add(()=>{
+        goldOffers.GetChild("button_1").asButton.onClick.Add(()=>{
             var diamond = 30;
             // A false result means the diamonds were not spent, and the handler returns before any
             // reward.
@@ -137,8 +137,8 @@ public class ShopPanel : BaseAnimationWindow
             Player.GetInstance().Achievement.Validate(AchievementCondition.GainShopItemCount);
             VibrationManager.TriggerLightImpact();
         });
-        _title2 = n0_part2.GetChild("t2").asTextField;
-        n0_part2.GetChild("button_2").asButton.onClick.Add(()=>{
+        _title2 = goldOffers.GetChild("t2").asTextField;
+        goldOffers.GetChild("button_2").asButton.onClick.Add(()=>{
             int diamond = 50;
             if (!consumeDiamond(diamond)) {
                 return;
@@ -147,8 +147,8 @@ public class ShopPanel : BaseAnimationWindow
             Player.GetInstance().Achievement.Validate(AchievementCondition.GainShopItemCount);
             VibrationManager.TriggerLightImpact();
         });
-        _title3 = n0_part2.GetChild("t3").asTextField;
-        n0_part2.GetChild("button_3").asButton.onClick.Add(()=>{
+        _title3 = goldOffers.GetChild("t3").asTextField;
+        goldOffers.GetChild("button_3").asButton.onClick.Add(()=>{
             int diamond = 65;
             if (!consumeDiamond(diamond)) {
                 return;
@@ -158,12 +158,12 @@ public class ShopPanel : BaseAnimationWindow
             VibrationManager.TriggerLightImpact();
         });
 
-        GComponent n0_part3 = n0.GetChild("n2").asCom;
-        _controller1 = n0_part3.GetController("zhuangtai1");
-        _controller2 = n0_part3.GetController("zhuangtai2");
-        _controller3 = n0_part3.GetController("zhuangtai3");
+        GComponent buffOffers = content.GetChild("n2").asCom;
+        _controller1 = buffOffers.GetController("zhuangtai1");
+        _controller2 = buffOffers.GetController("zhuangtai2");
+        _controller3 = buffOffers.GetController("zhuangtai3");
 
-        n0_part3.GetChild("button_1").asButton.onClick.Add(()=>{
+        buffOffers.GetChild("button_1").asButton.onClick.Add(()=>{
             int diamond = 15;
             if (!consumeDiamond(diamond)) {
                 return;
@@ -176,7 +176,7 @@ public class ShopPanel : BaseAnimationWindow
             Player.GetInstance().Achievement.Validate(AchievementCondition.GainShopItemCount);
             VibrationManager.TriggerLightImpact();
         });
-        n0_part3.GetChild("button_2").asButton.onClick.Add(()=>{
+        buffOffers.GetChild("button_2").asButton.onClick.Add(()=>{
             int diamond = 25;
             if (!consumeDiamond(diamond)) {
                 return;
@@ -187,7 +187,7 @@ public class ShopPanel : BaseAnimationWindow
             Player.GetInstance().Achievement.Validate(AchievementCondition.GainShopItemCount);
             VibrationManager.TriggerLightImpact();
         });
-        n0_part3.GetChild("button_3").asButton.onClick.Add(()=>{
+        buffOffers.GetChild("button_3").asButton.onClick.Add(()=>{
             int diamond = 40;
             if (!consumeDiamond(diamond)) {
                 return;
@@ -219,48 +219,48 @@ public class ShopPanel : BaseAnimationWindow
         foreach (KeyValuePair<int, DateTime> kvp in buffActivateCountdown)
         {
             // Whole seconds since purchase. Fractions are truncated.
-            int cost = (int)(DateTime.Now - kvp.Value).TotalSeconds;
+            int elapsed = (int)(DateTime.Now - kvp.Value).TotalSeconds;
             int duration = loadConfig.GetInstance().GetBuffConfigItem(kvp.Key).Duration;
 
             switch (kvp.Key)
             {
                 case 14:
-                    if (cost < duration)
+                    if (elapsed < duration)
                     {
                         _controller1.selectedIndex = 1;
                         if (_timer1 != null)
                         {
                             _timer1.Cancel();
                         }
-                        _timer1 = Timer.Register(duration - cost, () =>
+                        _timer1 = Timer.Register(duration - elapsed, () =>
                         {
                             _controller1.selectedIndex = 0;
                         }, null, false, true);
                     }
                     break;
                 case 15:
-                    if (cost < duration)
+                    if (elapsed < duration)
                     {
                         _controller2.selectedIndex = 1;
                         if (_timer2 != null)
                         {
                             _timer2.Cancel();
                         }
-                        _timer2 = Timer.Register(duration - cost, () =>
+                        _timer2 = Timer.Register(duration - elapsed, () =>
                         {
                             _controller2.selectedIndex = 0;
                         }, null, false, true);
                     }
                     break;
                 case 16:
-                    if (cost < duration)
+                    if (elapsed < duration)
                     {
                         _controller3.selectedIndex = 1;
                         if (_timer3 != null)
                         {
                             _timer3.Cancel();
                         }
-                        _timer3 = Timer.Register(duration - cost, () =>
+                        _timer3 = Timer.Register(duration - elapsed, () =>
                         {
                             _controller3.selectedIndex = 0;
                         }, null, false, true);
