@@ -112,7 +112,7 @@ public class MainUIView : MonoBehaviour
         // later launches start at once.
         if (PlayerPrefs.GetInt("is_opening_animation_played") == 0)
         {
-            var oa = new OpeningAnimationController(() => {
+            new OpeningAnimationController(() => {
                 startGame();
             });
             PlayerPrefs.SetInt("is_opening_animation_played", 1);
@@ -182,9 +182,9 @@ public class MainUIView : MonoBehaviour
             NotificationManager.Instance.AddObserver(onRefreshTurnCardButton, Notification.REFRESH_TURN_CARD_STATE);
             NotificationManager.Instance.AddObserver(onRefreshTurntableButton, Notification.REFRESH_RED_POINT_TURNTABLE);
             NotificationManager.Instance.AddObserver((p) => {
-                bool b = (bool)p.Body;
-                _goldDrop.Enable(b);
-                _diamondDrop.Enable(b);
+                bool enable = (bool)p.Body;
+                _goldDrop.Enable(enable);
+                _diamondDrop.Enable(enable);
             }, Notification.ENABLE_MAIN_UI_DROP_SETTLE);
 
             NotificationManager.Instance.AddObserver((p) => {
@@ -209,16 +209,16 @@ public class MainUIView : MonoBehaviour
                     // The bar is shown only below the activation cap of 15; at level 14 it is
                     // hidden once the fill animation ends.
                     _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible = disasterLevel < DISASTER_ACTIVATE_MAX_LEVEL;
-                    float p2 = loadConfig.GetInstance().getCurLevelDisasterProgress(disasterId, disasterLevel);
-                    Debug.LogFormat("disasterId:{0} disasterLevel:{1} progress:{2}", disasterId, disasterLevel, p2);
+                    float disasterProgress = loadConfig.GetInstance().getCurLevelDisasterProgress(disasterId, disasterLevel);
+                    Debug.LogFormat("disasterId:{0} disasterLevel:{1} progress:{2}", disasterId, disasterLevel, disasterProgress);
                     if (_propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible)
                     {
-                        _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").asProgress.TweenValue(p2 * 100f, 0.8f);
+                        _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").asProgress.TweenValue(disasterProgress * 100f, 0.8f);
                     }
 
                     // A progress of exactly 1 means this upgrade completes a stage, so the bar is
                     // reset to 0 after the 0.8 s tween finishes.
-                    if (p2 == 1 && _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible)
+                    if (disasterProgress == 1 && _propertyItem[(int)PropertyItem.Epplus].GetChild("progress").visible)
                     {
                         Timer.Register(0.8f, () =>
                         {
@@ -679,8 +679,7 @@ public class MainUIView : MonoBehaviour
         if (PlayerPrefs.GetInt("unlock_coin_" + Player.GetInstance().getCurChapterId()) == 0)
         {
             PlayerPrefs.SetInt("unlock_coin_" + Player.GetInstance().getCurChapterId(), 1);
-            var v3 = new UnlockChapterCoinAlertBox(() => { });
-            v3.Show();
+            new UnlockChapterCoinAlertBox(() => { }).Show();
         }
     }
 
@@ -1157,11 +1156,11 @@ public class MainUIView : MonoBehaviour
             _propertyItem[i] = ui.GetChild("button_p" + i).asCom;
             _propertyBlockItem[i] = ui.GetChild("mask_" + i).asCom;
 
-            GameObject prop = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
-            prop.transform.localScale = new UnityEngine.Vector3(200, 200, 200);
-            prop.SetActive(false);
+            GameObject placeholder = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
+            placeholder.transform.localScale = new UnityEngine.Vector3(200, 200, 200);
+            placeholder.SetActive(false);
 
-            _propertyItem[i].GetChild("effect_holder").asGraph.SetNativeObject(new GoWrapper(prop));
+            _propertyItem[i].GetChild("effect_holder").asGraph.SetNativeObject(new GoWrapper(placeholder));
         }
 
         updateDisasterProgress();
@@ -1267,11 +1266,11 @@ public class MainUIView : MonoBehaviour
             return;
         }
 
-        float p = Player.GetInstance().getSectionProgressInChapter(Player.GetInstance().getCurSectionId());
+        float sectionProgress = Player.GetInstance().getSectionProgressInChapter(Player.GetInstance().getCurSectionId());
         int totalSectionCount = Player.GetInstance().getChapterTotalSectionCount(Player.GetInstance().getCurChapterId());
         // The preview cycle starts once at least 3 sections of the chapter are in progress, e.g.
         // 0.5 of 6 sections.
-        if (p * totalSectionCount >= 3)
+        if (sectionProgress * totalSectionCount >= 3)
         {
             // The preview controller page equals the chapter id, so only pages 1-3 are used.
             _disasterPreviewController.selectedIndex = Player.GetInstance().getCurChapterId();
@@ -1379,14 +1378,14 @@ public class MainUIView : MonoBehaviour
 
     private void showPropertyLevelUpEffect(GComponent gc)
     {
-        GameObject prop = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
-        prop.transform.localScale = new UnityEngine.Vector3(200, 200, 200);
-        GoWrapper gr = new GoWrapper(prop);
-        gc.GetChild("effect_holder").asGraph.SetNativeObject(gr);
+        GameObject effect = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
+        effect.transform.localScale = new UnityEngine.Vector3(200, 200, 200);
+        GoWrapper wrapper = new GoWrapper(effect);
+        gc.GetChild("effect_holder").asGraph.SetNativeObject(wrapper);
         // The effect wrapper is removed and disposed after 1 s.
         Timer.Register(1f, () => {
-            gr.RemoveFromParent();
-            gr.Dispose();
+            wrapper.RemoveFromParent();
+            wrapper.Dispose();
         });
     }
 

@@ -39,13 +39,13 @@ public class TotemItem : GComponent
                 var effect = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
                 effect.transform.localScale = new Vector3(100, 100, 100);
 
-                var graph = new GoWrapper(effect);
+                var wrapper = new GoWrapper(effect);
 
-                GetChild("effect_holder").asGraph.SetNativeObject(graph);
+                GetChild("effect_holder").asGraph.SetNativeObject(wrapper);
                 Timer.Register(1, () => 
                 {
-                    graph.RemoveFromParent();
-                    graph.Dispose();
+                    wrapper.RemoveFromParent();
+                    wrapper.Dispose();
                 });
                 VibrationManager.TriggerLightImpact();
             });
