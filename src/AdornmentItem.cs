@@ -65,11 +65,11 @@ internal class AdornmentItem : GComponent
 		}
 		else
 		{
-			var c = Player.GetInstance().getSectionCurHp(Player.GetInstance().getCurSectionId()) /
+			var hpRatio = Player.GetInstance().getSectionCurHp(Player.GetInstance().getCurSectionId()) /
 			        Player.GetInstance().getSectionTotalHp(Player.GetInstance().getCurSectionId());
 			// Purchase needs enough gold and section HP fraction at or below the adornment
 			// threshold, e.g. 0.5 left unlocks a 0.6 threshold.
-			_button.enabled = Player.GetInstance().getGold() >= item.AdornPriceArr[index] && c <= item.AdornHpArr[index];
+			_button.enabled = Player.GetInstance().getGold() >= item.AdornPriceArr[index] && hpRatio <= item.AdornHpArr[index];
 			_controllerText.selectedIndex = _button.enabled ? 1 : 0;
 			if (_controllerText.selectedIndex == 0)
 			{

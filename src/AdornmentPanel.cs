@@ -59,9 +59,9 @@ public class AdornmentPanel : BaseAnimationWindow
 		{
 			if (!Player.GetInstance().getAdornDestructArr()[i])
 			{
-				var c = Player.GetInstance().getSectionCurHp(Player.GetInstance().getCurSectionId()) /
+				var hpRatio = Player.GetInstance().getSectionCurHp(Player.GetInstance().getCurSectionId()) /
 				        Player.GetInstance().getSectionTotalHp(Player.GetInstance().getCurSectionId());
-				if (Player.GetInstance().getGold() >= adornConfig.AdornPriceArr[i] && c <= adornConfig.AdornHpArr[i])
+				if (Player.GetInstance().getGold() >= adornConfig.AdornPriceArr[i] && hpRatio <= adornConfig.AdornHpArr[i])
 				{
 					list.AddSelection(i, true);
 					break;
