@@ -73,21 +73,21 @@ public class SectionPanel : BaseAnimationWindow
         // Keeps the first config row for each chapter, assuming rows are grouped by chapter id.
         // Example: ids 1,1,2,2,3 give three entries. An id of 0 matches the start value and is
         // skipped.
-        int tempId = 0;
+        int lastChapterId = 0;
         foreach (var item in config)
         {
-            if (tempId != item.ChapterId)
+            if (lastChapterId != item.ChapterId)
             {
-                tempId = item.ChapterId;
+                lastChapterId = item.ChapterId;
                 sections.Add(item);
             }
         }
 
         // Chapter ids are treated as 1-based list indices; numItems is set before AddSelection so
         // that index exists.
-        var chapterId = Player.GetInstance().getCurChapterId() - 1;
+        var chapterIndex = Player.GetInstance().getCurChapterId() - 1;
         list.numItems = sections.Count();
-        list.AddSelection(chapterId, true);
+        list.AddSelection(chapterIndex, true);
     }
 
     private void RenderListItem(int index, GObject o)
