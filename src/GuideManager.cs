@@ -420,7 +420,7 @@ public class GuideManager
                 }
 
                 Debug.Log("CompleteGuide => item:" + item.ParseJson());
-                sdkManager.Instance.reportCustomGameEvent((object)YYEventId.Guide, new object[] { item.id });
+                sdkManager.Instance.reportCustomGameEvent(YYEventId.Guide, new object[] { item.id });
                 // Progress is saved before refreshGuide picks the next guide.
                 save();
                 refreshGuide(manualActivate);

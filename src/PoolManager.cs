@@ -44,7 +44,7 @@ public class PoolManager
         if (poolObj == null) 
         {
             //没有此资源或对应资源对象池对象都被取出，则实例化一个新对象
-            poolObj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(poolName)) as GameObject;
+            poolObj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(poolName));
             //资源类型信息验证
             if (!objectPoolArr.ContainsKey (poolName)) {
                 //添加相关资源字典键值
