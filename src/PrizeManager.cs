@@ -61,7 +61,7 @@ public class PrizeManager
             if (offsetTime >= PrizeManager.LOOP_PRIZE_REFRESH_CD)
             {
                 offsetTime = 0;
-                this.CurrentLoopPrizeType = 0;
+                this.CurrentLoopPrizeType = PrizeType.None;
             }
         }
 
@@ -149,7 +149,7 @@ public class PrizeManager
     private void onRestartTimer(NotificationCenter.Notification notification)
     {
         // A restart also clears the current prize, the same as an expired cooldown at startup.
-        this.CurrentLoopPrizeType = 0;
+        this.CurrentLoopPrizeType = PrizeType.None;
         startTimer();
     }
 
