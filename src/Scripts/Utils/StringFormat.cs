@@ -55,9 +55,9 @@ namespace Scripts.Utils
         /// <returns></returns>
         public static string TransformCountdown(int duration)
         {
-            string temp = "";
-            string hour;
-            string second;
+            string hourText = "";
+            string minuteText;
+            string secondText;
             // 3725 seconds gives "01:02:05". Under an hour the hour field is dropped, so 125 gives
             // "02:05". Hours of 100 or more print every digit.
             int hours = Mathf.FloorToInt(duration / 60f / 60f);
@@ -69,31 +69,31 @@ namespace Scripts.Utils
             {
                 if (hours < 10)
                 {
-                    temp = "0" + hours;
+                    hourText = "0" + hours;
                 }
                 else
                 {
-                    temp = "" + hours;
+                    hourText = "" + hours;
                 }
-                temp += ":";
+                hourText += ":";
             }
             if (minuteTemp < 10)
             {
-                hour = "0" + minuteTemp;
+                minuteText = "0" + minuteTemp;
             }
             else
             {
-                hour = "" + minuteTemp;
+                minuteText = "" + minuteTemp;
             }
             if (secondTemp < 10)
             {
-                second = "0" + secondTemp;
+                secondText = "0" + secondTemp;
             }
             else
             {
-                second = "" + secondTemp;
+                secondText = "" + secondTemp;
             }
-            return temp + hour + ":" + second;
+            return hourText + minuteText + ":" + secondText;
         }
 
     }
