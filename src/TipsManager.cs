@@ -289,13 +289,13 @@ public class TipsManager
         }
         if (allDestroyed) return false;
         var section = loadConfig.GetInstance().getSectionConfigItem(Player.GetInstance().getCurSectionId());
-        var instance = loadConfig.GetInstance().getAdornConfigItem(section.AdornResId);
+        var adornConfig = loadConfig.GetInstance().getAdornConfigItem(section.AdornResId);
         // Current HP as a fraction of the total. A decoration is suggested when gold covers its
         // price, HP is at or below its threshold, and it is not yet destroyed.
         float hpRatio = Player.GetInstance().getSectionCurHp(Player.GetInstance().getCurSectionId()) / Player.GetInstance().getSectionTotalHp(Player.GetInstance().getCurSectionId());
-        for(int i = 0; i < instance.AdornPriceArr.Length; i++)
+        for(int i = 0; i < adornConfig.AdornPriceArr.Length; i++)
         {
-            if (Player.GetInstance().getGold() >= instance.AdornPriceArr[i] && hpRatio <= instance.AdornHpArr[i] && !destructs[i])
+            if (Player.GetInstance().getGold() >= adornConfig.AdornPriceArr[i] && hpRatio <= adornConfig.AdornHpArr[i] && !destructs[i])
             {
                 return true;
             }

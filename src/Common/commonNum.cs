@@ -389,15 +389,15 @@ namespace Common
             float screenHeight = FairyGUI.GRoot.inst.height;
 
             //当前相对设计的比例
-            float width = screenWidth / 720;
+            float widthRatio = screenWidth / 720;
             // Ratio of GRoot size to a 720 x 1560 design size; a GRoot 1080 wide gives 1.5.
-            float height = screenHeight / 1560;
+            float heightRatio = screenHeight / 1560;
 
             // Camera pixels are flipped against the screen's pixel height, then scaled by both ratios.
             targetPos = Camera.main.WorldToScreenPoint(targetPos);
             targetPos.y = Screen.height - targetPos.y;
-            targetPos.x *= width;
-            targetPos.y *= height;
+            targetPos.x *= widthRatio;
+            targetPos.y *= heightRatio;
             return targetPos;
         }
 
