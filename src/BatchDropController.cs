@@ -92,14 +92,14 @@ internal class BatchDropController
                     scaleDuration = 0.4f;
                     
                     var disasterId = Player.GetInstance().GetCurrentDisasterId();
-                    var o = PoolManager.GetInstance().getPoolObject(loadConfig.GetInstance().GetDisasterCoinPrefab(disasterId));
-                    o.transform.localScale = new Vector3(100, 100, 100);
-                    o.transform.Rotate(new Vector3(90, 0, 0));
-                    iTween.RotateBy(o, new Vector3(0, 0,  UnityEngine.Random.Range(1, 4)), 8);
+                    var coin = PoolManager.GetInstance().getPoolObject(loadConfig.GetInstance().GetDisasterCoinPrefab(disasterId));
+                    coin.transform.localScale = new Vector3(100, 100, 100);
+                    coin.transform.Rotate(new Vector3(90, 0, 0));
+                    iTween.RotateBy(coin, new Vector3(0, 0,  UnityEngine.Random.Range(1, 4)), 8);
                     
                     view = UIPackage.CreateObject("common", "float_holder");
 
-                    view.asCom.GetChildAt(0).asGraph.SetNativeObject(new GoWrapper(o));
+                    view.asCom.GetChildAt(0).asGraph.SetNativeObject(new GoWrapper(coin));
                     view.xy = new Vector2(GRoot.inst.width / 2f + UnityEngine.Random.Range(-radiusRange, radiusRange), GRoot.inst.height / 2f +  UnityEngine.Random.Range(-radiusRange, radiusRange));
                     // For gold, the target x is derived from GoldOffsetX plus 36, e.g. 150 + 24 +
                     // 12 = 186.

@@ -38,9 +38,9 @@ public class PrizeDropController
         {
             var view = UIPackage.CreateObject("common", "float_holder").asCom;
 
-            var o = PoolManager.GetInstance().getPoolObject(path);
-            o.transform.localScale = new Vector3(160, 160, 160);
-            view.GetChildAt(0).asGraph.SetNativeObject(new GoWrapper(o));
+            var coin = PoolManager.GetInstance().getPoolObject(path);
+            coin.transform.localScale = new Vector3(160, 160, 160);
+            view.GetChildAt(0).asGraph.SetNativeObject(new GoWrapper(coin));
             view.xy = position;
 
             // The coin rises 120 to 160 and drifts sideways, then falls 60 to 120 while fading,

@@ -67,13 +67,13 @@ public class RandCourseManager
     void selectRandCourse()
     {
         _lastRandTime = DateTime.Now;
-        // The upper bound is exclusive, so num is 1 or 2 with even odds.
-        int num = UnityEngine.Random.Range(1, 3);
-        if (num == 1)
+        // The upper bound is exclusive, so course is 1 or 2 with even odds.
+        int course = UnityEngine.Random.Range(1, 3);
+        if (course == 1)
         {
             addSuperManCb();
         }
-        else if (num == 2)
+        else if (course == 2)
         {
             addGoldHouseCb();
         }
