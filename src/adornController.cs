@@ -35,8 +35,8 @@ public class adornController : MonoBehaviour
         Player player = Player.GetInstance();
         for (int i = 0; i < adornConfig.AdornTagArr.Length; i++)
         {
-            string z = adornConfig.AdornTagArr[i];
-            if (player.getAdornDestructStatus(getIndexInConfig(z)))
+            string adornTag = adornConfig.AdornTagArr[i];
+            if (player.getAdornDestructStatus(getIndexInConfig(adornTag)))
             {
                 // Marking it here stops Update from starting the delayed attack again for a piece
                 // that has already been blown up.
@@ -44,7 +44,7 @@ public class adornController : MonoBehaviour
                 Transform breakLayer = transform.Find("break");
                 foreach (Transform item in breakLayer.transform)
                 {
-                    if (item.gameObject.CompareTag(z))
+                    if (item.gameObject.CompareTag(adornTag))
                     {
                         item.GetComponent<adornTotalController>().playAdornBomb();
                     }
@@ -59,16 +59,16 @@ public class adornController : MonoBehaviour
         Player player = Player.GetInstance();
         for (int i = 0; i < adornConfig.AdornTagArr.Length; i++)
         {
-            string z = adornConfig.AdornTagArr[i];
+            string adornTag = adornConfig.AdornTagArr[i];
             // The flag makes each tag trigger only once, even though the player status is polled
             // every frame.
             if (destructArr[i] == false)
             {
-                if (player.getAdornDestructStatus(getIndexInConfig(z)))
+                if (player.getAdornDestructStatus(getIndexInConfig(adornTag)))
                 {
                     destructArr[i] = true;
 
-                    setDestruct(z);
+                    setDestruct(adornTag);
                 }
             }
         }

@@ -6,8 +6,8 @@ public class adornTotalController : MonoBehaviour
 {
 
     private adornController adornDelegate;
-    private Timer testTimer;
-    private GameObject testObj;
+    private Timer attackTimer;
+    private GameObject effectObj;
 
     // 初始化状态
     public void initAttackCb(float attackTime, adornController adornDelegate)
@@ -16,7 +16,7 @@ public class adornTotalController : MonoBehaviour
         changeAdornTexture();
         // When the timer fires, it spawns the disaster effect that matches the current section's
         // DisasterId and aims it at this object; an id of 5 or any unlisted id spawns nothing.
-        testTimer = Timer.Register(attackTime, new Action(() =>
+        attackTimer = Timer.Register(attackTime, new Action(() =>
         {
             sectionItem sectionConfig = loadConfig.GetInstance().getSectionConfigItem(Player.GetInstance().getCurSectionId());
             if (sectionConfig.DisasterId == 1)
@@ -26,35 +26,35 @@ public class adornTotalController : MonoBehaviour
                 lightningZawu.GetComponent<lightZawuController>().playZawuLightCb(gameObject);
                 // Kept so OnDestroy can give the pooled effect back if this object dies before
                 // that effect finishes.
-                testObj = lightningZawu;
+                effectObj = lightningZawu;
             }
             else if (sectionConfig.DisasterId == 2)
             {
                 GameObject volcanoZawu = PoolManager.GetInstance().getPoolObject("Prefab/Volcano/zawu_volcano");
                 volcanoZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 volcanoZawu.GetComponent<volcanoZawuController>().playVolcanoCb(gameObject);
-                testObj = volcanoZawu;
+                effectObj = volcanoZawu;
             }
             else if (sectionConfig.DisasterId == 3)
             {
                 GameObject windZawu = PoolManager.GetInstance().getPoolObject("Prefab/Wind/zawu_wind");
                 windZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 windZawu.GetComponent<windZawuController>().playWindCb(gameObject);
-                testObj = windZawu;
+                effectObj = windZawu;
             }
             else if (sectionConfig.DisasterId == 4)
             {
                 GameObject meteoroliteZawu = PoolManager.GetInstance().getPoolObject("Prefab/Meteorolite/zawu_meteorolite");
                 meteoroliteZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 meteoroliteZawu.GetComponent<meteoroliteZawuController>().playMeteoroliteCb(gameObject);
-                testObj = meteoroliteZawu;
+                effectObj = meteoroliteZawu;
             }
             else if (sectionConfig.DisasterId == 6)
             {
                 GameObject surfZawu = PoolManager.GetInstance().getPoolObject("Prefab/surf/zawu_surf");
                 surfZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 surfZawu.GetComponent<surfZawuController>().playSurfCb(gameObject);
-                testObj = surfZawu;
+                effectObj = surfZawu;
             }
         }));
     }
@@ -69,15 +69,14 @@ public class adornTotalController : MonoBehaviour
             foreach (Transform allChild in child.transform)
             {
                 Transform[] allChildArr = allChild.GetComponentsInChildren<Transform>();
-                foreach (Transform allChildIndex in allChildArr)
+                foreach (Transform descendant in allChildArr)
                 {
-                    if (allChildIndex.GetComponent<Renderer>())
+                    if (descendant.GetComponent<Renderer>())
                     {
                         // An Animator is added to each renderer for the highlight clip;
                         // playAdornBomb destroys it again, so the two must run in this order.
-                        Animator childAnimator = allChildIndex.gameObject.AddComponent<Animator>();
-                        RuntimeAnimatorController roadController = Resources.Load<RuntimeAnimatorController>("ArmClip/zawu");
-                        childAnimator.runtimeAnimatorController = roadController;
+                        Animator childAnimator = descendant.gameObject.AddComponent<Animator>();
+                        childAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("ArmClip/zawu");
                     }
                 }
             }
@@ -93,12 +92,12 @@ public class adornTotalController : MonoBehaviour
             foreach (Transform allChild in child.transform)
             {
                 Transform[] allChildArr = allChild.GetComponentsInChildren<Transform>();
-                foreach (Transform allChildIndex in allChildArr)
+                foreach (Transform descendant in allChildArr)
                 {
-                    Renderer childRen = allChildIndex.GetComponent<Renderer>();
+                    Renderer childRen = descendant.GetComponent<Renderer>();
                     if (childRen)
                     {
-                        Destroy(allChildIndex.gameObject.GetComponent<Animator>());
+                        Destroy(descendant.gameObject.GetComponent<Animator>());
                         childRen.material = mat;
                     }
                 }
@@ -106,17 +105,17 @@ public class adornTotalController : MonoBehaviour
                 // get their material reset.
                 if (allChild.gameObject.name == "1")
                 {
-                    foreach (Transform allChildIndex in allChild.GetComponentsInChildren<Transform>())
+                    foreach (Transform descendant in allChild.GetComponentsInChildren<Transform>())
                     {
-                        ((MeshCollider)(allChildIndex.gameObject.AddComponent(typeof(MeshCollider)))).convex = true;
-                        Rigidbody rigidbody = (Rigidbody)(allChildIndex.gameObject.AddComponent(typeof(Rigidbody)));
+                        ((MeshCollider)(descendant.gameObject.AddComponent(typeof(MeshCollider)))).convex = true;
+                        Rigidbody rigidbody = (Rigidbody)(descendant.gameObject.AddComponent(typeof(Rigidbody)));
                         Vector3 force = new Vector3(0, 1, 0);
                         // Random.Range with int arguments excludes its upper bound, so the upward
                         // impulse is 2 to 5 times the up vector.
                         rigidbody.AddForce(force * UnityEngine.Random.Range(2, 6), ForceMode.Impulse);
                         rigidbody.mass = 5;
                         rigidbody.drag = 1;
-                        mainController.physicsObjectQueue.Enqueue(allChildIndex.gameObject);
+                        mainController.physicsObjectQueue.Enqueue(descendant.gameObject);
                     }
                 }
             }
@@ -133,13 +132,13 @@ public class adornTotalController : MonoBehaviour
     {
         // Cancels a pending timer so its callback cannot run against an object that has already
         // been destroyed.
-        if (testTimer != null)
+        if (attackTimer != null)
         {
-            testTimer.Cancel();
+            attackTimer.Cancel();
         }
-        if (testObj != null && testObj.activeSelf)
+        if (effectObj != null && effectObj.activeSelf)
         {
-            PoolManager.GetInstance().removePoolObject(testObj);
+            PoolManager.GetInstance().removePoolObject(effectObj);
         }
     }
 
