@@ -13,15 +13,15 @@ public class badDefend : MonoBehaviour
 	{
 		// Destroys this object only once every child particle system has stopped, and with none at
 		// all it is destroyed on the first frame.
-		var isAlive = true;
+		var allStopped = true;
 		foreach (var ps in particleSystems)
 		{
 			if (!ps.isStopped)
 			{
-				isAlive = false;
+				allStopped = false;
 			}
 		}
-		if (isAlive)
+		if (allStopped)
 		{
 			GameObject.Destroy(this.gameObject);
 		}

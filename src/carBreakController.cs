@@ -21,8 +21,8 @@ public class carBreakController : MonoBehaviour
                         meshCollider.convex = true;
                         Rigidbody rigidbody = ttt.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody;
                         // The int overload gives 2 to 5, with 6 excluded, as the upward impulse.
-                        float num = Random.Range(2, 6);
-                        rigidbody.AddForce(new Vector3(0, 1, 0) * num, ForceMode.Impulse);
+                        float force = Random.Range(2, 6);
+                        rigidbody.AddForce(new Vector3(0, 1, 0) * force, ForceMode.Impulse);
                     }
                 }
             }

@@ -54,8 +54,8 @@ public class personController : MonoBehaviour
         var tempY = 0f;
         // Picks 3 to 5 legs, since the int Random.Range excludes its upper bound; directorArr and
         // personTime need at least 5 entries.
-        var num1 = Random.Range(3, 6);
-        for (var idx = 0; idx < num1; idx++) {
+        var legCount = Random.Range(3, 6);
+        for (var idx = 0; idx < legCount; idx++) {
             tempY = Random.Range(Common.commonNum.directorArr[idx][0], Common.commonNum.directorArr[idx][1]);
             // Each leg's direction is the previous one turned by tempY, so the turns accumulate.
             way = Quaternion.Euler(0, tempY, 0) * way;
@@ -124,9 +124,9 @@ public class personController : MonoBehaviour
 
     private bool getIsKneel() {
         var player = Player.GetInstance();
-        var chapterId = player.getCurSectionId();
+        var sectionId = player.getCurSectionId();
         // Kneeling needs handleCount at 0 and the section below half of its total HP.
-        return handleCount <= 0 && player.getSectionCurHp(chapterId) / player.getSectionTotalHp(chapterId) < 0.5;
+        return handleCount <= 0 && player.getSectionCurHp(sectionId) / player.getSectionTotalHp(sectionId) < 0.5;
     }
 
     private bool updateKneelStatus() {
@@ -190,8 +190,8 @@ public class personController : MonoBehaviour
         // A default DateTime means no roll has happened yet, so the first frame rolls at once;
         // later rolls wait 10 wall-clock seconds.
         if (emissionTime != new System.DateTime()) {
-            var limit = (System.DateTime.Now - emissionTime).TotalSeconds;
-            if (limit < 10) {
+            var elapsedSeconds = (System.DateTime.Now - emissionTime).TotalSeconds;
+            if (elapsedSeconds < 10) {
                 return;
             }
         }

@@ -9,8 +9,8 @@ public class personDownController : MonoBehaviour
     public void playAnimOver() {
         var len = 1;
         for (var i = 0; i < len; i++) {
-            var ran1 = Random.Range(0, 2);
-            var personObj = PoolManager.GetInstance().getPoolObject("Prefab/Person/run00" + (ran1 + 1));
+            var runIndex = Random.Range(0, 2);
+            var personObj = PoolManager.GetInstance().getPoolObject("Prefab/Person/run00" + (runIndex + 1));
             personObj.GetComponent<personController>().initNormalCb();
             personObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             var pos = transform.position;

@@ -228,24 +228,24 @@ public class personHouse1Controller : MonoBehaviour {
             doNextActionCb();
         }
         
-        var oldX = transform.position.x + lastDirect.x * Time.deltaTime * speed;
-        var oldY = transform.position.y + lastDirect.y * Time.deltaTime * speed;
-        var oldZ = transform.position.z + lastDirect.z * Time.deltaTime * speed;
+        var newX = transform.position.x + lastDirect.x * Time.deltaTime * speed;
+        var newY = transform.position.y + lastDirect.y * Time.deltaTime * speed;
+        var newZ = transform.position.z + lastDirect.z * Time.deltaTime * speed;
 
         // Clamps x and z so that a step never leaves the rectangle; y is not limited.
-        if (oldX < rectX[0]) {
-            oldX = rectX[0];
-        } else if (oldX > rectX[1]) {
-            oldX = rectX[1];
+        if (newX < rectX[0]) {
+            newX = rectX[0];
+        } else if (newX > rectX[1]) {
+            newX = rectX[1];
         }
         
-        if (oldZ < rectZ[0]) {
-            oldZ = rectZ[0];
-        } else if (oldZ > rectZ[1]) {
-            oldZ = rectZ[1];
+        if (newZ < rectZ[0]) {
+            newZ = rectZ[0];
+        } else if (newZ > rectZ[1]) {
+            newZ = rectZ[1];
         }
         
-        transform.position = new Vector3(oldX, oldY, oldZ);
+        transform.position = new Vector3(newX, newY, newZ);
         continueTime -= Time.deltaTime;
     }
 
@@ -267,8 +267,8 @@ public class personHouse1Controller : MonoBehaviour {
         
         // Bubble rolls follow the same 10-second wall-clock rule as the pedestrians.
         if (emissionTime != new System.DateTime()) {
-            var limit = (System.DateTime.Now - emissionTime).TotalSeconds;
-            if (limit < 10) {
+            var elapsedSeconds = (System.DateTime.Now - emissionTime).TotalSeconds;
+            if (elapsedSeconds < 10) {
                 return;
             }
         }

@@ -98,8 +98,8 @@ public class personHouse2Controller : MonoBehaviour {
         
         // Bubble rolls come every 10 wall-clock seconds, as with the pedestrians.
         if (emissionTime != new System.DateTime()) {
-            var limit = (System.DateTime.Now - emissionTime).TotalSeconds;
-            if (limit < 10) {
+            var elapsedSeconds = (System.DateTime.Now - emissionTime).TotalSeconds;
+            if (elapsedSeconds < 10) {
                 return;
             }
         }

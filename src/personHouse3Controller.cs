@@ -263,7 +263,7 @@ public class personHouse3Controller : MonoBehaviour
         // When the person is on or past an edge, the turn is 150 to 179 degrees either way, which
         // points them roughly back inside. Otherwise the turn can be any angle. The integer
         // Range(150, 180) never returns 180.
-        Vector3 pointZ;
+        Vector3 turnAngles;
         //范围变更方向
         if (transform.position.x <= rectX[0]
             || transform.position.x >= rectX[1]
@@ -273,20 +273,20 @@ public class personHouse3Controller : MonoBehaviour
             //方向
             float direct = (UnityEngine.Random.Range(1, 3) == 1 ? 1 : -1);
             //使用中间值
-            pointZ = new Vector3(0, direct * UnityEngine.Random.Range(150, 180), 0);
+            turnAngles = new Vector3(0, direct * UnityEngine.Random.Range(150, 180), 0);
         }
         else
         {
             //根据 直接乘现有位置
-            pointZ = new Vector3(0, UnityEngine.Random.Range(-180f, 180f), 0);
+            turnAngles = new Vector3(0, UnityEngine.Random.Range(-180f, 180f), 0);
         }
         //角度
-        lastDirect = Quaternion.Euler(pointZ) * lastDirect;
+        lastDirect = Quaternion.Euler(turnAngles) * lastDirect;
         //时间
         continueTime = UnityEngine.Random.Range(1f, 2f);
 
         //执行旋转
-        transform.Rotate(pointZ, Space.World);
+        transform.Rotate(turnAngles, Space.World);
     }
     //更新
     void Update()

@@ -66,7 +66,7 @@ public class personSpecialController : MonoBehaviour
             // The first call always lands here because of initStatus. After that, Range(0, 100) <=
             // 20 gives 21 of 100 outcomes that kneel for 2 to 5s. A kneel picked while already
             // kneeling only extends the time.
-            Vector3 pointZ;
+            Vector3 turnAngles;
             //范围变更方向
             if (transform.position.x <= rectX[0]
                 || transform.position.x >= rectX[1]
@@ -76,20 +76,20 @@ public class personSpecialController : MonoBehaviour
                 //方向
                 float direct = (UnityEngine.Random.Range(1,3) == 1 ?1:-1);
                 //使用中间值
-                pointZ = new Vector3(0, direct * UnityEngine.Random.Range(150,180), 0);
+                turnAngles = new Vector3(0, direct * UnityEngine.Random.Range(150,180), 0);
             }
             else
             {
                 //根据 直接乘现有位置
-                pointZ = new Vector3(0, UnityEngine.Random.Range(-180f, 180f), 0);
+                turnAngles = new Vector3(0, UnityEngine.Random.Range(-180f, 180f), 0);
             }
             //角度
-            lastDirect = Quaternion.Euler(pointZ) * lastDirect;
+            lastDirect = Quaternion.Euler(turnAngles) * lastDirect;
             //时间
             continueTime = UnityEngine.Random.Range(1f, 2f);
 
             //执行旋转
-            transform.Rotate(pointZ, Space.World);
+            transform.Rotate(turnAngles, Space.World);
 
             //是否播放中
             if (personStatus)

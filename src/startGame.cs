@@ -12,13 +12,13 @@ public class startGame : MonoBehaviour {
         if (GUILayout.Button("collide1 game"))
         {
 			// Needs at least three entries in cubeObjArr, each with a Rigidbody.
-			var rigit1=cubeObjArr[0].GetComponent("Rigidbody")as Rigidbody;
-			rigit1.AddForce(new Vector3(0,5f,0),ForceMode.Impulse);
+			var cubeBody=cubeObjArr[0].GetComponent("Rigidbody")as Rigidbody;
+			cubeBody.AddForce(new Vector3(0,5f,0),ForceMode.Impulse);
 		}
 		if (GUILayout.Button("collide2 game"))
         {
-			var rigit1=cubeObjArr[2].GetComponent("Rigidbody")as Rigidbody;
-			rigit1.AddForce(new Vector3(5f,0,0),ForceMode.Impulse);
+			var cubeBody=cubeObjArr[2].GetComponent("Rigidbody")as Rigidbody;
+			cubeBody.AddForce(new Vector3(5f,0,0),ForceMode.Impulse);
 		}
 	}
 }
