@@ -480,7 +480,7 @@ public class houseBaseController : beattackBaseController
             return;
         }
         Debug.Log("金币点击");
-        int gold = (int)(25);
+        int gold = 25;
         player.setGold(player.getGold() + gold);
         Debug.Log(gold);
         Common.commonNum.playGoldDownCb(transform.position, gold);

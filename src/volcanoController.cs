@@ -38,9 +38,9 @@ public class volcanoController : attackBaseController
             PoolManager.GetInstance().removePoolObject(tempStone);
         }
 
-        foreach (GameObject tempStone in smokeArr)
+        foreach (GameObject tempSmoke in smokeArr)
         {
-            PoolManager.GetInstance().removePoolObject(tempStone);
+            PoolManager.GetInstance().removePoolObject(tempSmoke);
         }
 
         PoolManager.GetInstance().removePoolObject(gameObject);
@@ -101,8 +101,8 @@ public class volcanoController : attackBaseController
         for (int i = 0; i < smokeCount; i++)
         {
             // Needs stoneCount greater than 0 whenever smokeCount is greater than 0.
-            int rand_3 = Random.Range(0, stoneCount);
-            Vector3 tempPos = stoneArr[rand_3].transform.position;
+            int stoneIndex = Random.Range(0, stoneCount);
+            Vector3 tempPos = stoneArr[stoneIndex].transform.position;
             tempPos.x += Random.Range(0.5f, 1.2f);
             tempPos.z += Random.Range(-1f, 1f);
             int rand = Random.Range(0, smokePrefabArr.Count);

@@ -136,18 +136,18 @@ public class windController : attackBaseController
         {
             return;
         }
-        string[] maxPath;
+        string[] prefabPaths;
         if (Random.Range(1, 101) < Common.commonNum.showRotatePerson)
         {
-            maxPath = new string[] { "Prefab/Person/xuanzhuanxiaoren", "Prefab/Person/xuanzhuanxiaoren02" };
+            prefabPaths = new string[] { "Prefab/Person/xuanzhuanxiaoren", "Prefab/Person/xuanzhuanxiaoren02" };
         }
         else
         {
-            maxPath = new string[] { "Prefab/Person/xuanzhuanqiche01", "Prefab/Person/xuanzhuanqiche02", "Prefab/Person/xuanzhuanqiche03" };
+            prefabPaths = new string[] { "Prefab/Person/xuanzhuanqiche01", "Prefab/Person/xuanzhuanqiche02", "Prefab/Person/xuanzhuanqiche03" };
         }
         // SetParent with false keeps the prefab's local offset, so the object rides along with the
         // tornado.
-        PoolManager.GetInstance().getPoolObject(maxPath[Random.Range(0, maxPath.Length)]).transform.SetParent(transform, false);
+        PoolManager.GetInstance().getPoolObject(prefabPaths[Random.Range(0, prefabPaths.Length)]).transform.SetParent(transform, false);
     }
 
     public void removeSelfCb()
@@ -165,19 +165,19 @@ public class windController : attackBaseController
         {
             return;
         }
-        string[] maxPath;
+        string[] prefabPaths;
         if (Random.Range(1, 101) < 101)
         {
-            maxPath = new string[] { "Prefab/Person/luodi01", "Prefab/Person/luodi02" };
+            prefabPaths = new string[] { "Prefab/Person/luodi01", "Prefab/Person/luodi02" };
         }
         else
         {
-            maxPath = new string[] { "Prefab/Person/qichediaoluo01", "Prefab/Person/qichediaoluo02", "Prefab/Person/qichediaoluo03" };
+            prefabPaths = new string[] { "Prefab/Person/qichediaoluo01", "Prefab/Person/qichediaoluo02", "Prefab/Person/qichediaoluo03" };
         }
-        GameObject windObj = PoolManager.GetInstance().getPoolObject(maxPath[Random.Range(0, maxPath.Length)]);
+        GameObject landingObj = PoolManager.GetInstance().getPoolObject(prefabPaths[Random.Range(0, prefabPaths.Length)]);
         // Parented to the dynamic layer, so the debris outlives the pooled tornado.
-        windObj.transform.SetParent(Common.commonNum.dynamicLayer.transform, false);
+        landingObj.transform.SetParent(Common.commonNum.dynamicLayer.transform, false);
         Vector3 movePos = new Vector3(Random.Range(Common.commonNum.personRectX[0], Common.commonNum.personRectX[1]), transform.position.y, Random.Range(Common.commonNum.personRectZ[0], Common.commonNum.personRectZ[1]));
-        windObj.transform.position = movePos;
+        landingObj.transform.position = movePos;
     }
 }
