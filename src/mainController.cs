@@ -204,9 +204,8 @@ public class mainController : MonoBehaviour
         Debug.Log("切换关卡");
         // This fixed pose matches cameraIndex 0, so the next changeCamera call always moves to the
         // section view.
-        cameraObj.transform.position = new Vector3(5.8f, 5f, 2.5f);
-        Quaternion quaternion = Quaternion.Euler(43.4f, -120f, 1.7f);
-        cameraObj.transform.rotation = quaternion;
+        cameraObj.transform.position = Common.commonNum.cameraDefaultPos;
+        cameraObj.transform.rotation = Quaternion.Euler(Common.commonNum.cameraDefaultRotate);
         cameraIndex = 0;
 
         curTime = 0;
@@ -258,19 +257,19 @@ public class mainController : MonoBehaviour
         // 场景
         Destroy(seceneObj);
 
-        seceneObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/" + sectionConfig.SectionResId));
+        seceneObj = Instantiate(Resources.Load<GameObject>("Prefab/" + sectionConfig.SectionResId));
         seceneObj.GetComponent<layoutController>().initLayout(gameObject);     //初始化场景
 
 
         // 装饰物
         Destroy(adornObj);
         adornItem adornConfig = loadConfig.GetInstance().getAdornConfigItem(sectionConfig.AdornResId);
-        adornObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/" + adornConfig.AdornRes));
+        adornObj = Instantiate(Resources.Load<GameObject>("Prefab/" + adornConfig.AdornRes));
         adornObj.GetComponent<adornController>().initAdorn(adornConfig);      //初始化装饰物
 
         //房屋
         Destroy(houseObj);
-        houseObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/" + sectionConfig.HouseResId));
+        houseObj = Instantiate(Resources.Load<GameObject>("Prefab/" + sectionConfig.HouseResId));
         houseObjArr = new List<GameObject>();
 
         houseBuildController[] houseArr = houseObj.GetComponentsInChildren<houseBuildController>();
@@ -278,32 +277,32 @@ public class mainController : MonoBehaviour
         if (houseHpArr == null)
         {
             hasCache = false;
-            List<float> ratioList = new List<float>();
+            List<float> hpList = new List<float>();
 
             foreach (houseBuildController item in houseArr)
             {
                 houseItem houseConfig = loadConfig.GetInstance().getHouseConfigItem(item.houseId);
                 // The last two digits of the section ID pick this level's HP column. For example,
                 // section 203 reads HouseHpArr[2].
-                ratioList.Add(houseConfig.HouseHpArr[(sectionId % 100) - 1]);
+                hpList.Add(houseConfig.HouseHpArr[(sectionId % 100) - 1]);
             }
 
-            houseHpArr = ratioList.ToArray();
+            houseHpArr = hpList.ToArray();
         }
         else if (Player.GetInstance().
                  getChapterDestroyStatus(Player.GetInstance().getCurSectionId()))
         {
             hasCache = false;
-            List<float> ratioList = new List<float>();
+            List<float> hpList = new List<float>();
 
             foreach (houseBuildController item in houseArr)
             {
                 // For a chapter already destroyed, every building gets a flat 10 HP so it can be
                 // broken again by taps.
-                ratioList.Add(10);
+                hpList.Add(10);
             }
 
-            houseHpArr = ratioList.ToArray();
+            houseHpArr = hpList.ToArray();
         }
 
         for (int i = 0; i < houseArr.Length; i++)
@@ -343,28 +342,28 @@ public class mainController : MonoBehaviour
         if (zawuHpArr == null)
         {
             hasCache = false;
-            List<float> ratioList = new List<float>();
+            List<float> hpList = new List<float>();
 
             foreach (houseZawuController item in zawuArr)
             {
                 houseItem houseConfig = loadConfig.GetInstance().getHouseConfigItem(item.houseId);
-                ratioList.Add(houseConfig.HouseHpArr[(sectionId % 100) - 1]);
+                hpList.Add(houseConfig.HouseHpArr[(sectionId % 100) - 1]);
             }
 
-            zawuHpArr = ratioList.ToArray();
+            zawuHpArr = hpList.ToArray();
         }
         else if (Player.GetInstance().
                  getChapterDestroyStatus(Player.GetInstance().getCurSectionId()))
         {
             hasCache = false;
-            List<float> ratioList = new List<float>();
+            List<float> hpList = new List<float>();
 
             foreach (houseZawuController item in zawuArr)
             {
-                ratioList.Add(10);
+                hpList.Add(10);
             }
 
-            zawuHpArr = ratioList.ToArray();
+            zawuHpArr = hpList.ToArray();
         }
 
         for (int i = 0; i < zawuArr.Length; i++)
@@ -491,7 +490,7 @@ public class mainController : MonoBehaviour
             // attacks never start.
             if (breakIndex < houseObjArr.Count)
             {
-                houseBaseController house = houseObjArr[breakIndex].GetComponent<houseBaseController>() as houseBaseController;
+                houseBaseController house = houseObjArr[breakIndex].GetComponent<houseBaseController>();
                 if (house.getInitDestroy())
                 {
                     house.changeHpStatus();
@@ -502,7 +501,7 @@ public class mainController : MonoBehaviour
             }
             if (breakIndex - houseObjArr.Count < adornObjArr.Count)
             {
-                houseBaseController zawu = adornObjArr[breakIndex - houseObjArr.Count].GetComponent<houseBaseController>() as houseBaseController;
+                houseBaseController zawu = adornObjArr[breakIndex - houseObjArr.Count].GetComponent<houseBaseController>();
                 if (zawu.getInitDestroy())
                 {
                     zawu.changeHpStatus();
@@ -700,7 +699,7 @@ public class mainController : MonoBehaviour
             {
                 // About 81% of the time the last resource is used. When Range(0,100) returns 81 to
                 // 99, one of the other resources is picked at random.
-                int surfIndex = (int)disasterResArr.Length - 1;
+                int surfIndex = disasterResArr.Length - 1;
                 if (UnityEngine.Random.Range(0, 100) > 80)
                 {
                     surfIndex = UnityEngine.Random.Range(0, disasterResArr.Length - 1);
@@ -1043,7 +1042,7 @@ public class mainController : MonoBehaviour
     {
         string[] heroArr = { "Prefab/Hero/hero_s", "Prefab/Hero/hero_b", "Prefab/Hero/hero_c" };
         int index = UnityEngine.Random.Range(0, heroArr.Length);
-        GameObject herobj = (GameObject)Instantiate(Resources.Load<GameObject>(heroArr[index]));
+        GameObject herobj = Instantiate(Resources.Load<GameObject>(heroArr[index]));
         heroBase heroOC = herobj.GetComponent<heroBase>();
         // The hero is placed under the level's yingxiong anchor with local placement kept, so it
         // follows the prefab's layout.
@@ -1061,7 +1060,7 @@ public class mainController : MonoBehaviour
     {
         // A fixed shield prefab is loaded; defendRes is not read here. Setting defendObj redirects
         // every later attack to it.
-        defendObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/Guard/Guard_02"));
+        defendObj = Instantiate(Resources.Load<GameObject>("Prefab/Guard/Guard_02"));
         defendObj.transform.SetParent(houseObj.transform.Find("baohuzhao"), false);
         GuideManager.Instance.ActivateGuide(GuideType.DefeatSuperHero, houseObj.transform.Find("baohuzhao").position);
         return defendObj.GetComponent<defendBase>();
@@ -1073,7 +1072,7 @@ public class mainController : MonoBehaviour
     /// <param name="breakRes">碎片预制件名称</param>
     public void addBreakDefend(string breakRes)
     {
-        GameObject breakdefend = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/Guard/Fragmented"));
+        GameObject breakdefend = Instantiate(Resources.Load<GameObject>("Prefab/Guard/Fragmented"));
         breakdefend.transform.SetParent(houseObj.transform.Find("baohuzhao"), false);
     }
 
@@ -1082,14 +1081,14 @@ public class mainController : MonoBehaviour
     /// </summary>
     public void addGoldHouse()
     {
-        GameObject house = (GameObject)Instantiate(Resources.Load<GameObject>(sectionConfig.GoldHouseRes));
+        GameObject house = Instantiate(Resources.Load<GameObject>(sectionConfig.GoldHouseRes));
         houseGoldController houseOC = house.GetComponent<houseGoldController>();
         houseOC.initHouse(this, sectionConfig.GoldPrizeTime);
         // A random gold-house anchor is picked. goldHouseArr must not be empty.
-        int housePos = UnityEngine.Random.Range(0, goldHouseArr.Count);
-        house.transform.SetParent(goldHouseArr[housePos].transform, false);
+        int anchorIndex = UnityEngine.Random.Range(0, goldHouseArr.Count);
+        house.transform.SetParent(goldHouseArr[anchorIndex].transform, false);
         goldHouse = houseOC;
-        GuideManager.Instance.ActivateGuide(GuideType.DestroyGoldHouse, goldHouseArr[housePos].transform.position);
+        GuideManager.Instance.ActivateGuide(GuideType.DestroyGoldHouse, goldHouseArr[anchorIndex].transform.position);
     }
 
     /// <summary>
@@ -1332,7 +1331,7 @@ public class mainController : MonoBehaviour
             // (2)" and "farmer(Clone)" load Prefab/Person/farmer.
             string person = destroyPersonArr[i].Split(' ')[0];
             person = person.Split('(')[0];
-            GameObject personObj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/Person/" + person));
+            GameObject personObj = Instantiate(Resources.Load<GameObject>("Prefab/Person/" + person));
             personObj.transform.SetParent(houseObj.transform);
             personObj.transform.position = personPosArr[i];
             personHouseController personOC = personObj.GetComponent<personHouseController>();
