@@ -169,23 +169,23 @@ public class loadConfig
     /// </summary>
     public propertyItem getPropertyConfigItem(int chapterId, int propertyId, int propertyLevel)
     {
-        propertyItem pItem = default;
-        bool demand = false;
+        propertyItem lastMatch = default;
+        bool found = false;
         foreach (var item in this.propertyConfig)
         {
             if (item.SectionId == chapterId && item.PropertyId == propertyId)
             {
-                pItem = item;
-                demand = true;
+                lastMatch = item;
+                found = true;
                 if (item.PropertyLevel == propertyLevel)
                 {
                     return item;
                 }
             }
         }
-        if(demand)
+        if(found)
         {
-            return pItem;
+            return lastMatch;
         }
         return default;
     }

@@ -174,9 +174,7 @@ public class Player
     //更上次点击屏幕时间
     public void updateClickTime()
     {
-        DateTime curTime = System.DateTime.Now;
-      
-        lastClickTime = curTime;
+        lastClickTime = System.DateTime.Now;
     }
 
     //获取下一章节是否开启
