@@ -19,7 +19,7 @@ public class adornTotalController : MonoBehaviour
         attackTimer = Timer.Register(attackTime, new Action(() =>
         {
             sectionItem sectionConfig = loadConfig.GetInstance().getSectionConfigItem(Player.GetInstance().getCurSectionId());
-            if (sectionConfig.DisasterId == 1)
+            if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.LIGHTNING)
             {
                 GameObject lightningZawu = PoolManager.GetInstance().getPoolObject("Prefab/Lightning/zawu_lightning");
                 lightningZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
@@ -28,28 +28,28 @@ public class adornTotalController : MonoBehaviour
                 // that effect finishes.
                 effectObj = lightningZawu;
             }
-            else if (sectionConfig.DisasterId == 2)
+            else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.VOLCANO)
             {
                 GameObject volcanoZawu = PoolManager.GetInstance().getPoolObject("Prefab/Volcano/zawu_volcano");
                 volcanoZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 volcanoZawu.GetComponent<volcanoZawuController>().playVolcanoCb(gameObject);
                 effectObj = volcanoZawu;
             }
-            else if (sectionConfig.DisasterId == 3)
+            else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.WIND)
             {
                 GameObject windZawu = PoolManager.GetInstance().getPoolObject("Prefab/Wind/zawu_wind");
                 windZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 windZawu.GetComponent<windZawuController>().playWindCb(gameObject);
                 effectObj = windZawu;
             }
-            else if (sectionConfig.DisasterId == 4)
+            else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.METEORITE)
             {
                 GameObject meteoroliteZawu = PoolManager.GetInstance().getPoolObject("Prefab/Meteorolite/zawu_meteorolite");
                 meteoroliteZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);
                 meteoroliteZawu.GetComponent<meteoroliteZawuController>().playMeteoroliteCb(gameObject);
                 effectObj = meteoroliteZawu;
             }
-            else if (sectionConfig.DisasterId == 6)
+            else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.SURF)
             {
                 GameObject surfZawu = PoolManager.GetInstance().getPoolObject("Prefab/surf/zawu_surf");
                 surfZawu.transform.SetParent(Common.commonNum.dynamicLayer.transform);

@@ -541,7 +541,7 @@ public class mainController : MonoBehaviour
             //发起攻击
             onceTime += Time.deltaTime;
             float diffStand = 0.2f;
-            if (sectionConfig.DisasterId == 2 || sectionConfig.DisasterId == 6)
+            if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.VOLCANO || sectionConfig.DisasterId == (int)E_ATTACKTYPE.SURF)
             {
                 // For volcano and surf, the opening shot of a wave gets a 1 second lead-in instead
                 // of 0.2 seconds.
@@ -583,7 +583,7 @@ public class mainController : MonoBehaviour
         attackCount = (int)Player.GetInstance().getParameterValue(3);
 
         //火山及熔火走格在计算值基础上增加一次
-        if (sectionConfig.DisasterId == 2 || sectionConfig.DisasterId == 6)
+        if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.VOLCANO || sectionConfig.DisasterId == (int)E_ATTACKTYPE.SURF)
         {
             // One extra shot is added because attackHouseCb decrements first. With parameter 3
             // equal to 4, the count becomes 5, then 4 on the first shot, which matches the special
@@ -637,7 +637,7 @@ public class mainController : MonoBehaviour
 
         Vector3 housePos = attackObj.GetComponent<beattackBaseController>().getBeattackPoint(sectionConfig.DisasterId);
 
-        if (sectionConfig.DisasterId == 1)
+        if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.LIGHTNING)
         {
             //闪电
             int index = UnityEngine.Random.Range(0, disasterResArr.Length);
@@ -645,7 +645,7 @@ public class mainController : MonoBehaviour
             lightObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             lightObj.GetComponent<lightController>().playLightCb(housePos, harmNum);
         }
-        else if (sectionConfig.DisasterId == 2)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.VOLCANO)
         {
             //火山
             if (attackCount == (int)Player.GetInstance().getParameterValue(3))
@@ -667,7 +667,7 @@ public class mainController : MonoBehaviour
                 }
             }
         }
-        else if (sectionConfig.DisasterId == 3)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.WIND)
         {
             //风
             int index = UnityEngine.Random.Range(0, disasterResArr.Length);
@@ -675,7 +675,7 @@ public class mainController : MonoBehaviour
             windObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             windObj.GetComponent<windController>().playWindCb(housePos, harmNum, minX, maxX, minZ, maxZ);
         }
-        else if (sectionConfig.DisasterId == 4)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.METEORITE)
         {
             //陨石
             int index = UnityEngine.Random.Range(0, disasterResArr.Length);
@@ -692,7 +692,7 @@ public class mainController : MonoBehaviour
                 meteoroliteObj.GetComponent<meteoroliteController>().playMeteoroliteCb(housePos, attackObj.GetComponent<houseBaseController>().getHouseStatusScale(), harmNum);
             }
         }
-        else if (sectionConfig.DisasterId == 6)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.SURF)
         {
             //熔火
             if (attackCount == (int)Player.GetInstance().getParameterValue(3))
@@ -768,35 +768,35 @@ public class mainController : MonoBehaviour
 
         Player.GetInstance().updateClickTime();
 
-        if (sectionConfig.DisasterId == 1)
+        if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.LIGHTNING)
         {
             //闪电
             GameObject lightObj = PoolManager.GetInstance().getPoolObject("Prefab/Lightning/click_lightning");
             lightObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             lightObj.GetComponent<lightClickController>().playLightCb(housePos, harmNum);
         }
-        else if (sectionConfig.DisasterId == 2)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.VOLCANO)
         {
             //火山
             GameObject volcanoObj = PoolManager.GetInstance().getPoolObject("Prefab/Volcano/click_volcanic");
             volcanoObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             volcanoObj.GetComponent<volcanoClickController>().playVolcanoCb(housePos, harmNum);
         }
-        else if (sectionConfig.DisasterId == 3)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.WIND)
         {
             //风
             GameObject windObj = PoolManager.GetInstance().getPoolObject("Prefab/Wind/click_wind");
             windObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             windObj.GetComponent<windClickController>().playWindCb(housePos, harmNum);
         }
-        else if (sectionConfig.DisasterId == 4)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.METEORITE)
         {
             //陨石
             GameObject meteoroliteObj = PoolManager.GetInstance().getPoolObject("Prefab/Meteorolite/click_meteorolite");
             meteoroliteObj.transform.SetParent(Common.commonNum.dynamicLayer.transform);
             meteoroliteObj.GetComponent<meteoroliteClickController>().playMeteoroliteCb(housePos, harmNum);
         }
-        else if (sectionConfig.DisasterId == 6)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.SURF)
         {
             //熔火
             GameObject surfObj = PoolManager.GetInstance().getPoolObject("Prefab/surf/click_surf");
@@ -981,7 +981,7 @@ public class mainController : MonoBehaviour
         // target straight away.
         disasterStatus = true;
         // 进行超灾攻击
-        if (sectionConfig.DisasterId == 1)
+        if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.LIGHTNING)
         {
             //闪电
             string[] lightArr = { "Prefab/Lightning/super_lightning" };
@@ -991,7 +991,7 @@ public class mainController : MonoBehaviour
             lightObj.transform.position = new Vector3(lightObj.transform.position.x, pos.y, lightObj.transform.position.z);
             lightObj.GetComponent<lightSuperController>().playSuperDisasterCb(this, harmNum);
         }
-        else if (sectionConfig.DisasterId == 2)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.VOLCANO)
         {
             //火山
             string[] volcanoArr = { "Prefab/Volcano/volcanoLiquidPrefab" };
@@ -1002,7 +1002,7 @@ public class mainController : MonoBehaviour
             volcanoObj.GetComponent<volcanoSuperController>().playSuperDisasterCb(this, harmNum);
 
         }
-        else if (sectionConfig.DisasterId == 3)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.WIND)
         {
             //风
             string[] windArr = { "Prefab/Wind/super_wind" };
@@ -1013,7 +1013,7 @@ public class mainController : MonoBehaviour
             // Wind passes a fixed 10 instead of harmNum.
             windObj.GetComponent<windSuperController>().playSuperDisasterCb(this, 10f);
         }
-        else if (sectionConfig.DisasterId == 4)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.METEORITE)
         {
             //陨石
             string[] meteoroliteArr = { "Prefab/Meteorolite/super_meteorolite" };
@@ -1023,7 +1023,7 @@ public class mainController : MonoBehaviour
             meteoroliteObj.transform.position = new Vector3(meteoroliteObj.transform.position.x, pos.y, meteoroliteObj.transform.position.z);
             meteoroliteObj.GetComponent<meteoroliteSuperController>().playSuperDisasterCb(this, harmNum);
         }
-        else if (sectionConfig.DisasterId == 6)
+        else if (sectionConfig.DisasterId == (int)E_ATTACKTYPE.SURF)
         {
             //熔火
             string[] surfArr = { "Prefab/surf/super_surf" };
