@@ -6,19 +6,19 @@ public class heroBase : MonoBehaviour
 	public float heroHp;
 	private string defendRes;
 	//英雄小怪挂载的房子
-	private mainController houseObjArr;
+	private mainController houseArrObj;
 	//防护罩脚本
 	private defendBase heroDefend;
 	//初始化英雄的属性
 	[HideInInspector]
-	public void initHero(float heroHp, string defendRes, mainController houseObjArr) {
+	public void initHero(float heroHp, string defendRes, mainController houseArrObj) {
 		this.heroHp = heroHp;
 		this.defendRes = defendRes;
-		this.houseObjArr = houseObjArr;
+		this.houseArrObj = houseArrObj;
 	}
 	//被点击的回调，告诉给炸金币的脚本
 	public void clickHeroCb() {
-		houseObjArr.clickAttackCb();
+		houseArrObj.clickAttackCb();
 	}
 	public void deathHeroCb() {
 		Destroy(gameObject);
@@ -27,12 +27,12 @@ public class heroBase : MonoBehaviour
 		Debug.Log("增加防护");
 		// The house creates the shield object from defendRes; it is initialised here with this
 		// hero as owner.
-		heroDefend = houseObjArr.addDefendCb(defendRes);
+		heroDefend = houseArrObj.addDefendCb(defendRes);
 		heroDefend.initDefend(heroHp, this);
 	}
 	//防护罩被打破的回调
 	public void addBreakDefend() {
-		houseObjArr.addBreakDefend("");
+		houseArrObj.addBreakDefend("");
 		removeDefendCb();
 	}
 	//可被重写的移除防护的方法，根据情况移除的时候进行动画表现
@@ -45,7 +45,7 @@ public class heroBase : MonoBehaviour
 			
 			Destroy(heroDefend.gameObject);
 			heroDefend = null;
-			houseObjArr.defendObj = null;
+			houseArrObj.defendObj = null;
 			PlatformManager.Instance.Verbrate();
 		}
 	}
