@@ -37,7 +37,7 @@ public class ByteDanceSdk : debugSdk
             return;
         }
        
-        var androidNew = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
+        var jniJavaClass = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
         
         ReportData data = default(ReportData);
         data.gameId = 53;
@@ -92,8 +92,8 @@ public class ByteDanceSdk : debugSdk
 
         Debug.LogFormat("reportGameEvent => data:{0}", Scripts.Utils.Debug.ParseJson(data));
 
-        androidNew.CallStatic("httpPostData", "https://manage.reporting.example/report", Scripts.Utils.Debug.ParseJson(data));
-        androidNew.Dispose();
+        jniJavaClass.CallStatic("httpPostData", "https://manage.reporting.example/report", Scripts.Utils.Debug.ParseJson(data));
+        jniJavaClass.Dispose();
     }
 
     public override void reportGameEvent(string eventName, Dictionary<string, object> eventParam)
@@ -102,9 +102,9 @@ public class ByteDanceSdk : debugSdk
         {
             return;
         }
-        var event1 = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
-        event1.CallStatic("gameEvent",eventName,Scripts.Utils.Debug.ParseJson(eventParam));
-        event1.Dispose();
+        var jniJavaClass = new AndroidJavaClass("com.mirilia.crazygod.util.JNI");
+        jniJavaClass.CallStatic("gameEvent",eventName,Scripts.Utils.Debug.ParseJson(eventParam));
+        jniJavaClass.Dispose();
     }
 
     public override void preLoadVideoAd()
