@@ -101,7 +101,7 @@ namespace FairyGUI
 
         public void Center()
         {
-            GObject p = (GObject)parent ?? GRoot.inst;
+            GObject p = parent ?? GRoot.inst;
             SetXY((int)((p.width - width) / 2), (int)((p.height - height) / 2));
         }
 
