@@ -1156,11 +1156,11 @@ public class MainUIView : MonoBehaviour
             _propertyItem[i] = ui.GetChild("button_p" + i).asCom;
             _propertyBlockItem[i] = ui.GetChild("mask_" + i).asCom;
 
-            GameObject placeholder = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
-            placeholder.transform.localScale = new UnityEngine.Vector3(200, 200, 200);
-            placeholder.SetActive(false);
+            GameObject effect = PoolManager.GetInstance().getPoolObject("Prefab/Clickup/Clickup");
+            effect.transform.localScale = new UnityEngine.Vector3(200, 200, 200);
+            effect.SetActive(false);
 
-            _propertyItem[i].GetChild("effect_holder").asGraph.SetNativeObject(new GoWrapper(placeholder));
+            _propertyItem[i].GetChild("effect_holder").asGraph.SetNativeObject(new GoWrapper(effect));
         }
 
         updateDisasterProgress();
