@@ -56,7 +56,7 @@ public class ProgressionTests
         Assert.Equal(StringFormat.FormatMoney(gold), Top.GetChild("gold").asCom.GetChild("text").text);
 
         Assert.True(Click("jianglitanchuang"));
-        GameRun.Frames(3);
+        GameRun.Frames(4);
         Assert.Empty(Windows<PrizeAlert>());
         Assert.Equal(StringFormat.FormatMoney(Player.getGold()), Top.GetChild("gold").asCom.GetChild("text").text);
     }
